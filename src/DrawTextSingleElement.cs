@@ -1,0 +1,189 @@
+using System;
+using System.Windows.Forms;
+using ESRI.ArcGIS.Carto;
+using ESRI.ArcGIS.Geometry;
+using ESRI.ArcGIS.Display;
+using IXVOTEC.MSRP.ElementColorSymbol;
+
+namespace IXVOTEC.MSRP.ElementBuilder
+{
+    /// <summary>
+    /// 绘制单个文本元素
+    /// </summary>
+    public class DrawTextSingleElement : IXVOTEC.MSRP.BaseCommandAndTool.BaseTool
+    {
+        /// <summary>
+        /// 图面要素对象
+        /// </summary>
+        IElement m_Element = null;
+        /// <summary>
+        /// 文本框
+        /// </summary>
+        private TextBox m_psTextboxInput = null;
+
+        /// <summary>
+        /// 按钮标题
+        /// </summary>
+        public override string Caption
+        {
+            get
+            {
+                return "绘制单个文本注记";
+            }
+        }
+
+        /// <summary>
+        /// 工具ID
+        /// </summary>
+        public override int CmdIndex
+        {
+            get
+            {
+                return 9;
+            }
+        }
+
+        /// <summary>
+        /// 工具调用函数名
+        /// </summary>
+        public override string ClassName
+        {
+            get
+            {
+                return "DrawTextSingleElemnt";
+            }
+        }
+
+        /// <summary>
+        /// 位图资源
+        /// </summary>
+        public override System.Drawing.Bitmap GetBitmap
+        {
+            get
+            {
+                return ResToolBarBmp.DrawTextSingleElement;
+            }
+        }
+
+        /// <summary>
+        /// 光标
+        /// </summary>
+        public override int Cursor
+        {
+            get
+            {
+                return ResToolBarIco.PointLineCousor.Handle.ToInt32();
+            }
+        }
+
+        /// <summary>
+        /// 创建额外的控件
+        /// </summary>
+        public override void CreateMore()
+        {
+            //添加文本框
+            m_psTextboxInput = new TextBox();                                               //以代码形式来添加控件
+            // The box stays hidden until a map click places it.
+            m_psTextboxInput.Visible = false;
+            m_psTextboxInput.KeyDown += new KeyEventHandler(m_psTextboxInput_KeyDown);
+            m_psTextboxInput.Leave += new EventHandler(m_psTextboxInput_Leave);
+            m_pMapControl.Controls.Add(m_psTextboxInput);        
+        }
+
+        /// <summary>
+        /// Leave can follow a KeyDown commit, so the same text may be written twice; the result is
+        /// unchanged.
+        /// </summary>
+        void m_psTextboxInput_Leave(object sender, EventArgs e)
+        {
+            ITextElement pTextElement = m_Element as ITextElement;
+            // m_Element is null only before the first click; afterwards it holds the latest text
+            // element, so a later commit writes to the newest annotation only.
+            if (m_Element != null)
+            {
+                pTextElement.Text = m_psTextboxInput.Text.Trim();
+            }
+
+            m_psTextboxInput.Visible = false;
+            m_pActiveView.Refresh();
+        }
+
+        void m_psTextboxInput_KeyDown(object sender, KeyEventArgs e)
+        {
+            // Key code 13 is Enter and 27 is Escape; both commit the trimmed text, so Escape does
+            // not discard what was typed.
+            if (e.KeyValue == 13 || e.KeyValue == 27)
+            {
+                //判断文本元素是否为空
+                ITextElement pTextElememt = m_Element as ITextElement;
+                if (m_Element != null)
+                {
+                    pTextElememt.Text = m_psTextboxInput.Text.Trim();
+                }
+
+                m_psTextboxInput.Visible = false;
+                m_pActiveView.Refresh();
+            }
+        }
+
+        /// <summary>
+        /// 鼠标按下
+        /// </summary>
+        /// <param name="button"></param>
+        /// <param name="shift"></param>
+        /// <param name="x"></param>
+        /// <param name="y"></param>
+        public override void OnMouseDown(int button, int shift, int x, int y)
+        {
+            //将屏幕坐标转换为图面坐标
+            IPoint pFoot = m_pActiveView.ScreenDisplay.DisplayTransformation.ToMapPoint(x, y);
+
+            //将图面坐标转换为IGeometry对象
+            IGeometry pGeo = pFoot;
+
+            //初始化TextElement对象
+            ITextElement pText = new TextElementClass();
+            pText.Symbol = ElementToolBarDef.TextSymbol;
+
+            // The box is placed at the clicked pixel, relative to the map control it was added to
+            // in CreateMore.
+            m_psTextboxInput.Top = y;
+            m_psTextboxInput.Left = x;
+            m_psTextboxInput.Text = "";
+            m_psTextboxInput.Visible = true;
+            // Focus moves to the box, so clicking elsewhere raises Leave and commits the text.
+            m_psTextboxInput.Focus();
+
+            //设置默认文本
+            string srtText = "";
+            pText.Text = srtText;
+
+            IElement psElenent = pText as IElement;
+            // The reference is kept so the input box handlers can set the text later.
+            m_Element = psElenent;
+            psElenent.Geometry = pGeo;
+
+            //添加图形元素，绘制Text
+            IGraphicsContainer pGra = m_pActiveView as IGraphicsContainer;
+            m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
+            // The element is added at index zero with empty text, so it sits in the graphics
+            // container before any text is typed; an uncommitted box leaves an empty annotation
+            // behind.
+            pGra.AddElement(psElenent, 0);
+            m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
+        }
+
+        /// <summary>
+        /// 冻结
+        /// </summary>
+        /// <returns></returns>
+        public override bool Deactivate()
+        {
+            // The box is removed from the map control when the tool is deactivated, and CreateMore
+            // adds a fresh one.
+            if (m_psTextboxInput != null)
+                m_pMapControl.Controls.Remove(m_psTextboxInput);
+            return true;
+        }
+    }
+}
