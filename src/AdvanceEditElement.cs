@@ -126,13 +126,13 @@ namespace IXVOTEC.MSRP.ElementBuilder
             this.mnuBringToFront.Click += new EventHandler(this.mnuBringToFront_Click);
             this.m_RightButton.Items.Add(this.mnuBringToFront);
 
-            this.mnuSendToBack = (ToolStripItem)new ToolStripButton("移动到后面");
-            this.mnuSendToBack.Click += new EventHandler(this.mnuSendToBack_Click);
-            this.m_RightButton.Items.Add(this.mnuSendToBack);
-
-            this.mnuSendBackward = (ToolStripItem)new ToolStripButton("移动到最后面");
+            this.mnuSendBackward = (ToolStripItem)new ToolStripButton("移动到后面");
             this.mnuSendBackward.Click += new EventHandler(this.mnuSendBackward_Click);
             this.m_RightButton.Items.Add(this.mnuSendBackward);
+
+            this.mnuSendToBack = (ToolStripItem)new ToolStripButton("移动到最后面");
+            this.mnuSendToBack.Click += new EventHandler(this.mnuSendToBack_Click);
+            this.m_RightButton.Items.Add(this.mnuSendToBack);
             
             this.m_MouseCursor = ResIco.wsnormal.Handle.ToInt32();
             // Created empty here so that the first shift click has a bag to add to.

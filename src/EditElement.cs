@@ -965,13 +965,13 @@ namespace IXVOTEC.MSRP.ElementBuilder
             mnuBringForward.Click += new EventHandler(mnuBringForward_Click);
             m_RightButton.Items.Add(mnuBringForward);
             // 后移一步
-            mnuSendToBack = new ToolStripButton("移动到后面");
-            mnuSendToBack.Click += new EventHandler(mnuSendToBack_Click);
-            m_RightButton.Items.Add(mnuSendToBack);
-            // 移动到最后
-            mnuSendBackward = new ToolStripButton("移动到最后面");
+            mnuSendBackward = new ToolStripButton("移动到后面");
             mnuSendBackward.Click += new EventHandler(mnuSendBackward_Click);
             m_RightButton.Items.Add(mnuSendBackward);
+            // 移动到最后
+            mnuSendToBack = new ToolStripButton("移动到最后面");
+            mnuSendToBack.Click += new EventHandler(mnuSendToBack_Click);
+            m_RightButton.Items.Add(mnuSendToBack);
 
             // 设置鼠标
             m_MouseCursor = ResIco.wsnormal.Handle.ToInt32();

@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using ESRI.ArcGIS.Carto;
+using ESRI.ArcGIS.Controls;
+using IXVOTEC.MSRP.BaseCommandAndTool;
+
+namespace ElementBuilder.Tests
+{
+    /// <summary>The map control with its events raised as Windows Forms raises them.</summary>
+    public class TestMapControl : MapControl
+    {
+        public void Down(int x, int y, MouseButtons button = MouseButtons.Left) { OnMouseDown(new MouseEventArgs(button, 1, x, y, 0)); }
+        public void MoveTo(int x, int y, MouseButtons button = MouseButtons.None) { OnMouseMove(new MouseEventArgs(button, 0, x, y, 0)); }
+        public void Up(int x, int y, MouseButtons button = MouseButtons.Left) { OnMouseUp(new MouseEventArgs(button, 1, x, y, 0)); }
+        public void DoubleClickAt(int x, int y)
+        {
+            Down(x, y);
+            OnDoubleClick(EventArgs.Empty);
+            Up(x, y);
+        }
+        public void Key(Keys key) { OnKeyDown(new KeyEventArgs(key)); }
+    }
+
+    /// <summary>
+    /// A shown form holding a 400×300 map control (one map unit per pixel, y upward: map y = 300 − pixel y),
+    /// with the tools joined to it as the example joins them.
+    /// </summary>
+    public sealed class MapHost : IDisposable
+    {
+        public readonly Form Form = new Form { StartPosition = FormStartPosition.Manual, Location = new Point(0, 0) };
+        public readonly TestMapControl Map = new TestMapControl { Dock = DockStyle.Fill };
+
+        public MapHost()
+        {
+            Form.ClientSize = new Size(400, 300);
+            Form.Controls.Add(Map);
+            Form.Show();
+            Application.DoEvents();
+        }
+
+        public MapClass MapClass { get { return (MapClass)Map.Map; } }
+
+        /// <summary>The elements in drawing order, the topmost last.</summary>
+        public List<IElement> Elements { get { return MapClass.Elements.ToList(); } }
+
+        public T Pick<T>(T tool) where T : BaseTool
+        {
+            tool.OnCreate(Map);
+            tool.OnClick();
+            Map.CurrentTool = tool;
+            return tool;
+        }
+
+        /// <summary>A press at (x0, y0) whose rubber band ends at (x1, y1): the pointer is put there first.</summary>
+        public void Drag(int x0, int y0, int x1, int y1)
+        {
+            Cursor.Position = Map.PointToScreen(new Point(x1, y1));
+            Map.Down(x0, y0);
+            Map.Up(x1, y1);
+        }
+
+        /// <summary>Answers the next modal form of type T from a timer, while the code under test waits on it.</summary>
+        public static void Answer<T>(Action<T> answer) where T : Form
+        {
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += delegate
+            {
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (form == null) return;
+                timer.Stop();
+                answer(form);
+            };
+            timer.Start();
+        }
+
+        public void Dispose()
+        {
+            Map.CurrentTool = null;
+            Form.Dispose();
+        }
+    }
+}
