@@ -246,14 +246,6 @@ namespace ESRI.ArcGIS.Display
         protected double Dx { get { return m_Last == null ? 0 : m_Last.X - m_Start.X; } }
         protected double Dy { get { return m_Last == null ? 0 : m_Last.Y - m_Start.Y; } }
 
-        /// <summary>A copy of a polyline or polygon with one vertex at the last MoveTo.</summary>
-        protected static Polycurve MoveVertex(IGeometry geometry, int index, IPoint to)
-        {
-            Polycurve copy = ((Polycurve)geometry).Copy();
-            if (to != null) copy.UpdatePoint(index, to);
-            return copy;
-        }
-
         /// <summary>A copy of a point, envelope, polyline or polygon moved by the drag.</summary>
         protected IGeometry Moved(IGeometry geometry)
         {
@@ -301,67 +293,46 @@ namespace ESRI.ArcGIS.Display
         }
     }
 
-    public class MovePointFeedbackClass : Feedback, IMovePointFeedback
+    /// <summary>Moves a whole geometry: Stop gives a copy moved by the last MoveTo less the start.</summary>
+    public abstract class MoveFeedback<T> : Feedback where T : class, IGeometry
     {
-        private IPoint m_Point;
+        private T m_Geometry;
 
-        public void Start(IPoint point, IPoint startPoint) { m_Point = point; Begin(startPoint); }
+        public void Start(T geometry, IPoint startPoint) { m_Geometry = geometry; Begin(startPoint); }
 
-        public IPoint Stop() { return (IPoint)Moved(m_Point); }
+        public T Stop() { return (T)Moved(m_Geometry); }
     }
 
-    public class MoveLineFeedbackClass : Feedback, IMoveLineFeedback
+    public class MovePointFeedbackClass : MoveFeedback<IPoint>, IMovePointFeedback { }
+
+    public class MoveLineFeedbackClass : MoveFeedback<IPolyline>, IMoveLineFeedback { }
+
+    public class MoveEnvelopeFeedbackClass : MoveFeedback<IEnvelope>, IMoveEnvelopeFeedback { }
+
+    public class MovePolygonFeedbackClass : MoveFeedback<IPolygon>, IMovePolygonFeedback { }
+
+    /// <summary>Moves one vertex: Stop gives a copy with that vertex at the last MoveTo.</summary>
+    public abstract class MovePointOfFeedback<T> : Feedback where T : class, IGeometry
     {
-        private IPolyline m_Line;
-
-        public void Start(IPolyline polyline, IPoint startPoint) { m_Line = polyline; Begin(startPoint); }
-
-        public IPolyline Stop() { return (IPolyline)Moved(m_Line); }
-    }
-
-    public class MoveEnvelopeFeedbackClass : Feedback, IMoveEnvelopeFeedback
-    {
-        private IEnvelope m_Envelope;
-
-        public void Start(IEnvelope envelope, IPoint startPoint) { m_Envelope = envelope; Begin(startPoint); }
-
-        public IEnvelope Stop() { return (IEnvelope)Moved(m_Envelope); }
-    }
-
-    public class MovePolygonFeedbackClass : Feedback, IMovePolygonFeedback
-    {
-        private IPolygon m_Polygon;
-
-        public void Start(IPolygon polygon, IPoint startPoint) { m_Polygon = polygon; Begin(startPoint); }
-
-        public IPolygon Stop() { return (IPolygon)Moved(m_Polygon); }
-    }
-
-    public class LineMovePointFeedbackClass : Feedback, ILineMovePointFeedback
-    {
-        private IPolyline m_Line;
+        private T m_Geometry;
         private int m_Index;
 
-        public void Start(IPolyline polyline, int pointIndex, IPoint startPoint)
+        public void Start(T geometry, int pointIndex, IPoint startPoint)
         {
-            m_Line = polyline; m_Index = pointIndex; Begin(startPoint);
+            m_Geometry = geometry; m_Index = pointIndex; Begin(startPoint);
         }
 
-        public IPolyline Stop() { return (IPolyline)MoveVertex(m_Line, m_Index, m_Last); }
-    }
-
-    public class PolygonMovePointFeedbackClass : Feedback, IPolygonMovePointFeedback
-    {
-        private IPolygon m_Polygon;
-        private int m_Index;
-
-        public void Start(IPolygon polygon, int pointIndex, IPoint startPoint)
+        public T Stop()
         {
-            m_Polygon = polygon; m_Index = pointIndex; Begin(startPoint);
+            Polycurve copy = ((Polycurve)(IGeometry)m_Geometry).Copy();
+            if (m_Last != null) copy.UpdatePoint(m_Index, m_Last);
+            return (T)(IGeometry)copy;
         }
-
-        public IPolygon Stop() { return (IPolygon)MoveVertex(m_Polygon, m_Index, m_Last); }
     }
+
+    public class LineMovePointFeedbackClass : MovePointOfFeedback<IPolyline>, ILineMovePointFeedback { }
+
+    public class PolygonMovePointFeedbackClass : MovePointOfFeedback<IPolygon>, IPolygonMovePointFeedback { }
 
     /// <summary>Moves the corner nearest the start point to the last MoveTo.</summary>
     public class ResizeEnvelopeFeedbackClass : Feedback, IResizeEnvelopeFeedback
