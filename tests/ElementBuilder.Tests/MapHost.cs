@@ -47,8 +47,11 @@ namespace ElementBuilder.Tests
         /// <summary>The elements in drawing order, the topmost last.</summary>
         public List<IElement> Elements { get { return MapClass.Elements.ToList(); } }
 
+        private readonly List<BaseTool> m_Tools = new List<BaseTool>();
+
         public T Pick<T>(T tool) where T : BaseTool
         {
+            m_Tools.Add(tool);
             tool.OnCreate(Map);
             tool.OnClick();
             Map.CurrentTool = tool;
@@ -63,18 +66,48 @@ namespace ElementBuilder.Tests
             Map.Up(x1, y1);
         }
 
+        /// <summary>A press and release at (x, y) with the pointer there, so that a rubber band gives a click.</summary>
+        public void Click(int x, int y, MouseButtons button = MouseButtons.Left)
+        {
+            Cursor.Position = Map.PointToScreen(new Point(x, y));
+            Map.Down(x, y, button);
+            Map.Up(x, y, button);
+        }
+
+        /// <summary>A tool's right-click menu.</summary>
+        public static ContextMenuStrip Menu(BaseTool tool)
+        {
+            return (ContextMenuStrip)typeof(BaseTool).GetField("m_RightButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tool);
+        }
+
+        /// <summary>Chooses the item labelled text from the tool's shown menu, as a person can: only when it is enabled.</summary>
+        public static void Choose(BaseTool tool, string text)
+        {
+            ContextMenuStrip menu = Menu(tool);
+            ToolStripItem item = menu.Items.Cast<ToolStripItem>().Single(i => i.Text == text);
+            if (!menu.Visible || !item.Enabled) throw new InvalidOperationException("The menu does not offer " + text);
+            item.PerformClick();
+        }
+
         /// <summary>Answers the next modal form of type T from a timer, while the code under test waits on it.</summary>
-        public static void Answer<T>(Action<T> answer) where T : Form
+        public static Timer Answer<T>(Action<T> answer) where T : Form
+        {
+            return Answer(f => f is T, f => answer((T)f));
+        }
+
+        /// <summary>Answers the next modal form that matches; dispose the timer to stop waiting for it.</summary>
+        public static Timer Answer(Func<Form, bool> match, Action<Form> answer)
         {
             var timer = new Timer { Interval = 50 };
             timer.Tick += delegate
             {
-                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && f.Modal);
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Modal && match(f));
                 if (form == null) return;
                 timer.Stop();
                 answer(form);
             };
             timer.Start();
+            return timer;
         }
 
         /// <summary>Raises KeyDown on a control (a text box's own key handling is not run).</summary>
@@ -86,6 +119,7 @@ namespace ElementBuilder.Tests
 
         public void Dispose()
         {
+            foreach (BaseTool tool in m_Tools) Menu(tool).Close();
             Map.CurrentTool = null;
             Form.Dispose();
         }
