@@ -239,13 +239,7 @@ namespace ElementBuilder.Tests
             {
                 using (var host = new MapHost())
                 {
-                    // Mono's colour dialog keeps its colour in its only panel's back colour.
-                    MapHost.Answer<Form>(form =>
-                    {
-                        form.Controls.OfType<Panel>().Single(p => p.GetType() == typeof(Panel)).BackColor = Color.Lime;
-                        form.Controls.OfType<Button>().Single(b => b.Text == "OK").PerformClick();
-                    });
-                    ElementToolBarDef.LineToolStripItem.PerformClick();
+                    MapHost.PickColour(ElementToolBarDef.LineToolStripItem, Color.Lime);
 
                     host.Pick(new DrawLineElement());
                     host.Map.Down(50, 250);

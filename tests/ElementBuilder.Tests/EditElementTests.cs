@@ -136,7 +136,7 @@ namespace ElementBuilder.Tests
                 Picked(host, kind, out element);
                 int before = ColourOf(element, itemText);
                 Color picked = Color.FromArgb(10, 200, 30);
-                PickColour(Items.Single(i => i.Text == itemText), picked);
+                MapHost.PickColour(Items.Single(i => i.Text == itemText), picked);
                 Assert.Equal(recolours ? ColorTranslator.ToWin32(picked) : before, ColourOf(element, itemText));
             }
         }
@@ -148,18 +148,6 @@ namespace ElementBuilder.Tests
             if (element is ILineElement line) return line.Symbol.Color.RGB;
             IFillSymbol symbol = ((IFillShapeElement)element).Symbol;
             return itemText == "线颜色" ? symbol.Outline.Color.RGB : symbol.Color.RGB;
-        }
-
-        /// <summary>Clicks a colour item and answers its colour dialog, which Mono shows as a form owned by the dialog.</summary>
-        private static void PickColour(ColorToolStripButton item, Color color)
-        {
-            using (MapHost.Answer(f => f.GetType().Name == "DialogForm", f =>
-            {
-                var dialog = (ColorDialog)f.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f);
-                dialog.Color = color;
-                f.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
-            }))
-                item.PerformClick();
         }
 
         [Theory]

@@ -110,6 +110,18 @@ namespace ElementBuilder.Tests
             return timer;
         }
 
+        /// <summary>Clicks a colour item and answers its colour dialog, which Mono shows as a form owned by the dialog.</summary>
+        public static void PickColour(ToolStripItem item, Color color)
+        {
+            using (MapHost.Answer(f => f.GetType().Name == "DialogForm", f =>
+            {
+                var dialog = (ColorDialog)f.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f);
+                dialog.Color = color;
+                f.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
+            }))
+                item.PerformClick();
+        }
+
         /// <summary>Raises KeyDown on a control (a text box's own key handling is not run).</summary>
         public static void Press(Control control, Keys key)
         {
