@@ -26,6 +26,16 @@ namespace ElementBuilder.Tests
             MapHost.Choose(tool, item);
         }
 
+        /// <summary>Shapes A, B and C, with AdvanceEditElement picked, A clicked and B shift-clicked.</summary>
+        private static IElement[] PickTwoOfThree(MapHost host, out AdvanceEditElement tool)
+        {
+            IElement[] abc = { Rect(host, 50, 50, 150, 150), Rect(host, 250, 50, 350, 150), Rect(host, 150, 200, 250, 280) };
+            tool = host.Pick(new AdvanceEditElement());
+            host.Click(100, 100);
+            tool.OnMouseDown(1, 1, 300, 100);
+            return abc;
+        }
+
         private static double Area(IElement element) { return ((IArea)element.Geometry).Area; }
 
         [Fact]
@@ -157,12 +167,9 @@ namespace ElementBuilder.Tests
         {
             using (var host = new MapHost())
             {
-                IElement a = Rect(host, 50, 50, 150, 150);
-                IElement b = Rect(host, 250, 50, 350, 150);
-                IElement c = Rect(host, 150, 200, 250, 280);
-                AdvanceEditElement tool = host.Pick(new AdvanceEditElement());
-                host.Click(100, 100);
-                tool.OnMouseDown(1, 1, 300, 100);
+                AdvanceEditElement tool;
+                IElement[] abc = PickTwoOfThree(host, out tool);
+                IElement a = abc[0], b = abc[1], c = abc[2];
                 Choose(host, tool, "分组");
                 var group = (IGroupElement)Assert.Single(host.MapClass.Selected);
                 IEnumElement members = group.Elements;
@@ -176,12 +183,9 @@ namespace ElementBuilder.Tests
         {
             using (var host = new MapHost())
             {
-                IElement a = Rect(host, 50, 50, 150, 150);
-                IElement b = Rect(host, 250, 50, 350, 150);
-                IElement c = Rect(host, 150, 200, 250, 280);
-                AdvanceEditElement tool = host.Pick(new AdvanceEditElement());
-                host.Click(100, 100);
-                tool.OnMouseDown(1, 1, 300, 100);
+                AdvanceEditElement tool;
+                IElement[] abc = PickTwoOfThree(host, out tool);
+                IElement a = abc[0], b = abc[1], c = abc[2];
                 Choose(host, tool, "分组");
                 IElement group = host.MapClass.Selected.Single();
                 Choose(host, tool, "打散");
@@ -195,13 +199,10 @@ namespace ElementBuilder.Tests
         {
             using (var host = new MapHost())
             {
-                IElement a = Rect(host, 50, 50, 150, 150);
-                IElement b = Rect(host, 250, 50, 350, 150);
-                IElement c = Rect(host, 150, 200, 250, 280);
+                AdvanceEditElement tool;
+                IElement[] abc = PickTwoOfThree(host, out tool);
+                IElement a = abc[0], b = abc[1], c = abc[2];
                 Shapes.Colour(b, 0x336699, 0x996633);
-                AdvanceEditElement tool = host.Pick(new AdvanceEditElement());
-                host.Click(100, 100);
-                tool.OnMouseDown(1, 1, 300, 100);
                 RightPress(host);
                 Shapes.ChooseSymbol(tool, 5, true);
                 Assert.Equal(new double[] { 5, 5, 1 }, new[] { a, b, c }.Select(Shapes.SizeOf));
@@ -228,12 +229,8 @@ namespace ElementBuilder.Tests
         {
             using (var host = new MapHost())
             {
-                Rect(host, 50, 50, 150, 150);
-                Rect(host, 250, 50, 350, 150);
-                IElement c = Rect(host, 150, 200, 250, 280);
-                AdvanceEditElement tool = host.Pick(new AdvanceEditElement());
-                host.Click(100, 100);
-                tool.OnMouseDown(1, 1, 300, 100);
+                AdvanceEditElement tool;
+                IElement c = PickTwoOfThree(host, out tool)[2];
                 Choose(host, tool, "缩放到当前标注");
                 Assert.Equal("46,147,154,253", Shapes.Extent(host));
                 Choose(host, tool, "删除标注");
