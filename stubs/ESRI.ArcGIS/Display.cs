@@ -346,9 +346,19 @@ namespace ESRI.ArcGIS.Display
             IEnvelope e = m_Envelope;
             if (m_Last == null) return e.Envelope;
             double x0 = e.XMin, y0 = e.YMin, x1 = e.XMin + e.Width, y1 = e.YMin + e.Height;
-            bool left = Math.Abs(m_Start.X - x0) < Math.Abs(m_Start.X - x1);
-            bool bottom = Math.Abs(m_Start.Y - y0) < Math.Abs(m_Start.Y - y1);
-            return new EnvelopeClass(left ? m_Last.X : x0, bottom ? m_Last.Y : y0, left ? x1 : m_Last.X, bottom ? y1 : m_Last.Y);
+            // The nearest of eight handles, the corners and the middles of the edges (i, j: 0 min, 1 middle, 2 max).
+            double[] xs = { x0, (x0 + x1) / 2, x1 }, ys = { y0, (y0 + y1) / 2, y1 };
+            int hx = 0, hy = 0;
+            double best = double.MaxValue;
+            for (int i = 0; i < 3; i++)
+                for (int j = 0; j < 3; j++)
+                {
+                    double d = Math.Pow(m_Start.X - xs[i], 2) + Math.Pow(m_Start.Y - ys[j], 2);
+                    if ((i != 1 || j != 1) && d < best) { best = d; hx = i; hy = j; }
+                }
+            if (hx != 1) xs[hx] = m_Last.X;
+            if (hy != 1) ys[hy] = m_Last.Y;
+            return new EnvelopeClass(xs[0], ys[0], xs[2], ys[2]);
         }
     }
 

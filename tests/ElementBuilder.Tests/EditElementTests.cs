@@ -191,6 +191,8 @@ namespace ElementBuilder.Tests
                 DragFrom(host, 151, 49, 200, 20);
                 Assert.Equal("50,20,200,150", Shapes.Bounds(element.Geometry));
                 Assert.Equal(4, ((IPointCollection)element.Geometry).PointCount);
+                DragFrom(host, 200, 85, 220, 60);
+                Assert.Equal("50,20,220,150", Shapes.Bounds(element.Geometry));
             }
         }
 
