@@ -186,9 +186,10 @@ namespace IXVOTEC.MSRP.ElementBuilder
                 m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
 
                 // The symbol editor starts from the fill symbol of the last clicked shape, so
-                // m_pElement has to be a fill-shape element. The chosen symbol is then applied to
-                // every selected element, and each of those is cast to IFillShapeElement.
+                // nothing is done while m_pElement is not a fill-shape element (null, or a group).
+                // The chosen symbol is then applied to every selected fill-shape element.
                 IFillShapeElement pFillShapeElement = m_pElement as IFillShapeElement; //as（由基类转换成派生类）
+                if (pFillShapeElement == null) return;
 
                 IFillSymbol pFillsymbol = frmFillSymbolEditor.EditSymbol(pFillShapeElement.Symbol);
 
@@ -196,7 +197,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                 while (pElement != null)
                 {
                     pFillShapeElement = pElement as IFillShapeElement;
-                    pFillShapeElement.Symbol = pFillsymbol;
+                    if (pFillShapeElement != null) pFillShapeElement.Symbol = pFillsymbol;
                     m_pGraphicsContainer.UpdateElement(pElement);
 
                     pElement = pEnumElement.Next();
@@ -229,22 +230,22 @@ namespace IXVOTEC.MSRP.ElementBuilder
                 pElemnet1 = pEnumElement.Next();
                 pElemnet2 = pEnumElement.Next();
                 pFinalGeometry = null;
-                pFinalGeometry = pElemnet1.Geometry;
+                pFinalGeometry = pElemnet1 == null ? null : pElemnet1.Geometry;
                 while ((pElemnet1 != null) && (pElemnet2 != null))
                 {
                     pTopologicalOperator = pFinalGeometry as ITopologicalOperator;
                     pFinalGeometry = pTopologicalOperator.Intersect(pElemnet2.Geometry, esriGeometryDimension.esriGeometry2Dimension);
 
-                    if (pFinalGeometry != null)
+                    if (pFinalGeometry != null && !pFinalGeometry.IsEmpty)
                     { pElemnet1 = pElemnet2; pElemnet2 = pEnumElement.Next(); }
                     else
-                        break;
+                    { pFinalGeometry = null; break; }
 
                 }
 
-                //删除图形
+                //删除图形: only when an overlap takes their place
                 pEnumElement.Reset();
-                pElement = pEnumElement.Next();
+                pElement = pFinalGeometry == null ? null : pEnumElement.Next();
                 while (pElement != null)
                 {
                     m_pGraphicsContainer.DeleteElement(pElement);
@@ -270,8 +271,8 @@ namespace IXVOTEC.MSRP.ElementBuilder
 
         #region 取消组合一切
         /// <summary>
-        /// Puts each child of the current group back into the container at index 0 and selects it.
-        /// The group element itself is left in the container.
+        /// Takes the current group out of the container and puts each child back into it at index 0
+        /// and selects it.
         /// </summary>
         private void mnuUnGroup_Click(object sender, EventArgs e)
         {
@@ -283,6 +284,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                 IEnumElement pEnumElement = pGroup.Elements; //获得组合内的下属元素
                 IElement pElement = pEnumElement.Next();
                 pGraphicsContainerSelect.UnselectAllElements();
+                m_pGraphicsContainer.DeleteElement(m_pElement);
                 while (pElement != null)
                 {
                     m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
@@ -299,8 +301,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
         #region 组合一切
         /// <summary>
         /// Builds a new group from the current selection and makes it the current element and the
-        /// only selected one. The selected elements are added to the group here but are not deleted
-        /// from the container.
+        /// only selected one. The selected elements are moved from the container into the group.
         /// </summary>
         private void mnuGroup_Click(object sender, EventArgs e)
         {
@@ -313,6 +314,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
             {
                 IGroupElement pGroup = m_pElement as IGroupElement;
                 pGroup.AddElement(pElement);                        //添加到相应组
+                m_pGraphicsContainer.DeleteElement(pElement);
                 pElement = pEnumElement.Next();
             }
 
@@ -502,7 +504,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                 if (pElement != null)
                 {
                     m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
-                    m_pGraphicsContainer.SendToBack(m_pEnumElement);
+                    m_pGraphicsContainer.SendToBack(pEnumElement);
 
                     pElement = pEnumElement.Next();
                     m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
@@ -521,7 +523,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                 if (pElement != null)
                 {
                     m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
-                    m_pGraphicsContainer.SendBackward(m_pEnumElement);
+                    m_pGraphicsContainer.SendBackward(pEnumElement);
 
                     pElement = pEnumElement.Next();
                     m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
@@ -540,7 +542,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                 if (pElement != null)
                 {
                     m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
-                    m_pGraphicsContainer.BringForward(m_pEnumElement);
+                    m_pGraphicsContainer.BringForward(pEnumElement);
 
                     pElement = pEnumElement.Next();
                     m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
@@ -559,7 +561,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                 if (pElement != null)
                 {
                     m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
-                    m_pGraphicsContainer.BringToFront(m_pEnumElement);
+                    m_pGraphicsContainer.BringToFront(pEnumElement);
 
                     pElement = pEnumElement.Next();
                     m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
@@ -704,8 +706,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
             // zooms out.
             double tolerance = this.m_pActiveView.Extent.Width / 200;
             pEnumElement = m_pGraphicsContainer.LocateElements(pPoint, tolerance);
-            // Kept for the four reorder commands. These act on every element found by this hit
-            // test, not only on the one that was returned or selected.
+            // Every element found by this hit test, not only the one that is returned.
             m_pEnumElement = pEnumElement;
             if (pEnumElement != null)
             {

@@ -99,9 +99,9 @@ namespace IXVOTEC.MSRP.ElementBuilder
                     pSym.Color = ElementToolBarDef.LineColor;
                     lineEle.Symbol = pSym;
                     ele.Geometry = (IGeometry)geometry;
-                    m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewForeground, null, null);
+                    m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
                     m_pActiveView.GraphicsContainer.AddElement(ele, 0);//在地图上添加注记
-                    m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewForeground, null, null);
+                    m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
                 }
                 // Reset even when no element was added, so the next click begins a fresh curve.
                 m_pNewBezierCurveFeedback = null;//反初始化

@@ -58,6 +58,8 @@ namespace IXVOTEC.MSRP.ElementBuilder
             // (10,20) with size 40×30 gives (30,35).
             IRubberBand pRubberEnvelope = new RubberEnvelopeClass();
             IEnvelope pEnvelope = pRubberEnvelope.TrackNew(m_pActiveView.ScreenDisplay, null) as IEnvelope;
+            // A click without a drag gives no box to fit an ellipse in.
+            if (pEnvelope == null || pEnvelope.IsEmpty || pEnvelope.Width == 0 || pEnvelope.Height == 0) return;
             IPoint pCenterPoint = new PointClass();
             pCenterPoint.X = pEnvelope.LowerLeft.X + pEnvelope.Width / 2;
             pCenterPoint.Y = pEnvelope.LowerLeft.Y + pEnvelope.Height / 2;

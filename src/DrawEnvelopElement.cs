@@ -91,9 +91,9 @@ namespace IXVOTEC.MSRP.ElementBuilder
                     pEle = prec as IElement;
                     //设置矩形的空间位置
                     pEle.Geometry = (IGeometry)pEnv;
-                    m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewForeground, null, null);
+                    m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
                     m_pActiveView.GraphicsContainer.AddElement(pEle, 0);
-                    m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewForeground, null, null);
+                    m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
                 }
                 // Clearing the feedback lets the next click start a new rectangle, whether or not
                 // an element was added.
@@ -112,16 +112,22 @@ namespace IXVOTEC.MSRP.ElementBuilder
                     IEnvelope penv = m_pNewEnvelopeFeedback.Stop();
                     if (penv != null && penv.IsEmpty != true)
                     {
-                        // This Enter path sets no colours, so the rectangle keeps the default
-                        // symbol, unlike one finished by double-click.
+                        // Enter sets the toolbar colours, as a double-click does.
                         IElement pEle = new RectangleElementClass();
+                        IFillShapeElement prec = pEle as IFillShapeElement;
+                        IFillSymbol fillSymbol = prec.Symbol;
+                        fillSymbol.Color = ElementToolBarDef.FillColor;
+                        ILineSymbol pLineSymbol = fillSymbol.Outline;
+                        pLineSymbol.Color = ElementToolBarDef.LineColor;
+                        fillSymbol.Outline = pLineSymbol;
+                        prec.Symbol = fillSymbol;
                         pEle.Geometry = (IGeometry)penv;
                         //刷新界面
-                        m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewForeground, null, null);
+                        m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
                         //增加矩形
                         m_pActiveView.GraphicsContainer.AddElement(pEle, 0);
                         //刷新界面
-                        m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewForeground, null, null);
+                        m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
                     }
                     m_pNewEnvelopeFeedback = null;//反初始化
                 }

@@ -113,8 +113,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
 
         public override void OnKeyDown(int keyCode, int shift)
         {
-            // Enter (13) finishes the line like a double-click, but assigns no symbol, so the
-            // toolbar line colour is not applied here.
+            // Enter (13) finishes the line like a double-click, in the toolbar line colour.
             if (keyCode == 13)
             {
                 if (m_pNewLineFeedback != null)
@@ -124,6 +123,10 @@ namespace IXVOTEC.MSRP.ElementBuilder
                     if (pPolyline != null && !pPolyline.IsEmpty)
                     {
                         IElement pElement = new LineElementClass();
+                        ILineElement pLineElement = pElement as ILineElement;
+                        ILineSymbol pLineSymbol = pLineElement.Symbol;
+                        pLineSymbol.Color = ElementToolBarDef.LineColor;
+                        pLineElement.Symbol = pLineSymbol;
                         pElement.Geometry = pPolyline;
 
                         m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);

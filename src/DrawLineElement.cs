@@ -85,9 +85,8 @@ namespace IXVOTEC.MSRP.ElementBuilder
         }
         public override void OnDblClick()
         {//绘制线退出的时候需要礼貌一点，否则程序会彻底崩溃
-            // Any exception thrown while finishing the line is swallowed; if it happens before the
-            // reset below, the feedback stays set and the next click adds a vertex to the old
-            // line.
+            // Any exception thrown while finishing the line is swallowed, and the feedback is
+            // dropped with it, so the next click starts a new line.
             try
             {
                 if (m_pNewLineFeedback != null)
@@ -103,15 +102,16 @@ namespace IXVOTEC.MSRP.ElementBuilder
                         pSym.Color = ElementToolBarDef.LineColor;
                         lineEle.Symbol = pSym;
                         ele.Geometry = geometry;
-                        m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewForeground, null, null);
+                        m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
                         m_pActiveView.GraphicsContainer.AddElement(ele, 0);
-                        m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewForeground, null, null);
+                        m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
                     }
                     m_pNewLineFeedback = null;//反初始化
                 }
             }
             catch (Exception)
             {
+                m_pNewLineFeedback = null;
             }
         }
         public override void OnKeyDown(int keyCode, int shift)
@@ -124,16 +124,19 @@ namespace IXVOTEC.MSRP.ElementBuilder
                     IPolyline pGeom = m_pNewLineFeedback.Stop();
                     if (pGeom != null && pGeom.IsEmpty != true)
                     {
-                        // Lines finished with Enter get no colour and keep the default line
-                        // symbol.
+                        // Lines finished with Enter take the toolbar line colour too.
                         IElement ele = new LineElementClass();
+                        ILineElement lineEle = ele as ILineElement;
+                        ILineSymbol pSym = lineEle.Symbol;
+                        pSym.Color = ElementToolBarDef.LineColor;
+                        lineEle.Symbol = pSym;
                         ele.Geometry = pGeom;
                         //刷新界面
-                        m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewForeground, null, null);
+                        m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
                         //增加线
                         m_pActiveView.GraphicsContainer.AddElement(ele, 0);
                         //刷新界面
-                        m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewForeground, null, null);
+                        m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
                     }
                     m_pNewLineFeedback = null;//反初始化
                 }

@@ -81,9 +81,12 @@ namespace IXVOTEC.MSRP.ElementBuilder
             //text element
             ITextElement textElement = new TextElementClass();
             textElement.Symbol = iTextSymbol;
-            // This second assignment replaces the symbol set just above, so the TextPath built
-            // from the tracked line is not what the element ends up drawing with.
+            // The toolbar's text symbol replaces the one set just above, so the path of the
+            // tracked line is put on the copy that the element gives back, which is set again.
             textElement.Symbol = ElementToolBarDef.TextSymbol;
+            iTextSymbol = (ISimpleTextSymbol)textElement.Symbol;
+            iTextSymbol.TextPath = textPath;
+            textElement.Symbol = iTextSymbol;
             // The textbox is placed at the screen pixel of the first click, which is where the
             // rubber line started.
             m_pTextboxInput.Top = y;

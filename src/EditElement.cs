@@ -458,15 +458,14 @@ namespace IXVOTEC.MSRP.ElementBuilder
                     m_IsVertexSelect = true;
                     m_IsCanMove = false;
                     m_IsInTol = false;
-                    // The resize cursors are chosen only when the map point equals a corner
-                    // exactly. Otherwise the cursor keeps its previous value.
-                    if (pMapPoint.X == pEnvelope.UpperLeft.X && pMapPoint.Y == pEnvelope.UpperLeft.Y ||
-                        (pMapPoint.X == pEnvelope.LowerRight.X && pMapPoint.Y == pEnvelope.LowerRight.Y))
+                    // The resize cursor is chosen by the corner that was hit.
+                    if (pHitPoint.X == pEnvelope.UpperLeft.X && pHitPoint.Y == pEnvelope.UpperLeft.Y ||
+                        (pHitPoint.X == pEnvelope.LowerRight.X && pHitPoint.Y == pEnvelope.LowerRight.Y))
                     {
                         m_MouseCursor = ResIco.ReziseLowerRightEvelope.Handle.ToInt32();
                     }
-                    else if (pMapPoint.X == pEnvelope.UpperRight.X && pMapPoint.Y == pEnvelope.UpperRight.Y ||
-                        (pMapPoint.X == pEnvelope.LowerLeft.X && pMapPoint.Y == pEnvelope.LowerLeft.Y))
+                    else if (pHitPoint.X == pEnvelope.UpperRight.X && pHitPoint.Y == pEnvelope.UpperRight.Y ||
+                        (pHitPoint.X == pEnvelope.LowerLeft.X && pHitPoint.Y == pEnvelope.LowerLeft.Y))
                     {
                         m_MouseCursor = ResIco.ReziseLowerLeftEvelope.Handle.ToInt32();
                     }
@@ -583,11 +582,17 @@ namespace IXVOTEC.MSRP.ElementBuilder
             // Screen position is kept for placing the context menu.
             m_MDPoint = new System.Drawing.Point(x, y);
 
-            // 左键单击未移动时不做处理
+            // 左键单击未移动时不做处理: a feedback that the press started is dropped
             if (m_pElement != null && button == 1 &&
                 Math.Abs(point.X - pOldMouseDownPoint.X) < 0.01f &&
                 Math.Abs(point.Y - pOldMouseDownPoint.Y) < 0.01f)
+            {
+                m_pDisplayFeedback = null;
+                m_pLineMovePF = null;
+                m_pPolygonMovePF = null;
+                m_pResEnvelopeFB = null;
                 return;
+            }
 
             if (m_pElement == null)
                 return;

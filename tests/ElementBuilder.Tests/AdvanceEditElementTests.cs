@@ -121,6 +121,21 @@ namespace ElementBuilder.Tests
         }
 
         [Fact]
+        public void IntersectKeepsTheShapesWhenTheyDoNotOverlapOrNoneIsSelected()
+        {
+            using (var host = new MapHost())
+            {
+                AdvanceEditElement tool;
+                IElement[] abc = PickTwoOfThree(host, out tool);
+                Choose(host, tool, "求交");
+                Assert.Equal(abc, host.Elements);
+                host.Click(200, 170); // nothing: the selection is cleared, the menu still opens
+                Choose(host, tool, "求交");
+                Assert.Equal(abc, host.Elements);
+            }
+        }
+
+        [Fact]
         public void UnionReplacesThePickedShapesWithOnePolygonOfARingForEachApartPart()
         {
             using (var host = new MapHost())
@@ -174,7 +189,7 @@ namespace ElementBuilder.Tests
                 var group = (IGroupElement)Assert.Single(host.MapClass.Selected);
                 IEnumElement members = group.Elements;
                 Assert.Equal(new[] { a, b }, new[] { members.Next(), members.Next(), members.Next() }.TakeWhile(e => e != null));
-                Assert.Equal(new[] { a, b, c, (IElement)group }, host.Elements);
+                Assert.Equal(new[] { c, (IElement)group }, host.Elements);
             }
         }
 
@@ -187,10 +202,9 @@ namespace ElementBuilder.Tests
                 IElement[] abc = PickTwoOfThree(host, out tool);
                 IElement a = abc[0], b = abc[1], c = abc[2];
                 Choose(host, tool, "分组");
-                IElement group = host.MapClass.Selected.Single();
                 Choose(host, tool, "打散");
                 Assert.Equal(new[] { a, b }, host.MapClass.Selected);
-                Assert.Equal(3, host.Elements.Intersect(new[] { a, b, c }).Count());
+                Assert.Equal(new[] { c, a, b }, host.Elements);
             }
         }
 
@@ -207,6 +221,22 @@ namespace ElementBuilder.Tests
                 Shapes.ChooseSymbol(tool, 5, true);
                 Assert.Equal(new double[] { 5, 5, 1 }, new[] { a, b, c }.Select(Shapes.SizeOf));
                 Assert.Equal(new[] { 0x336699, 0x336699 }, new[] { a, b }.Select(e => ((IFillShapeElement)e).Symbol.Color.RGB));
+            }
+        }
+
+        [Fact]
+        public void SetSymbolOpensNoEditorForAGroupAndSkipsAGroupAmongTheSelection()
+        {
+            using (var host = new MapHost())
+            {
+                AdvanceEditElement tool;
+                IElement c = PickTwoOfThree(host, out tool)[2];
+                Choose(host, tool, "分组");
+                Choose(host, tool, "设置符号");
+                tool.OnMouseDown(1, 1, 200, 240);
+                RightPress(host);
+                Shapes.ChooseSymbol(tool, 5, true);
+                Assert.Equal(5, Shapes.SizeOf(c));
             }
         }
 
@@ -256,21 +286,22 @@ namespace ElementBuilder.Tests
         }
 
         [Fact]
-        public void DrawOrderItemsMoveWhatTheLastClickFoundAsTheirLabelsSay()
+        public void DrawOrderItemsMoveTheSelectedShapesAsTheirLabelsSay()
         {
             using (var host = new MapHost())
             {
                 IElement[] abcd = Shapes.FourBoxes(host);
                 AdvanceEditElement tool = host.Pick(new AdvanceEditElement());
-                host.Click(250, 150);
+                host.Click(50, 150);
+                tool.OnMouseDown(1, 1, 250, 150);
                 Choose(host, tool, "移动到前面");
-                Assert.Equal("ABDC", Shapes.Order(host, abcd));
+                Assert.Equal("BADC", Shapes.Order(host, abcd));
                 Choose(host, tool, "移动到后面");
                 Assert.Equal("ABCD", Shapes.Order(host, abcd));
                 Choose(host, tool, "移动到最前面");
-                Assert.Equal("ABDC", Shapes.Order(host, abcd));
+                Assert.Equal("BDAC", Shapes.Order(host, abcd));
                 Choose(host, tool, "移动到最后面");
-                Assert.Equal("CABD", Shapes.Order(host, abcd));
+                Assert.Equal("ACBD", Shapes.Order(host, abcd));
             }
         }
     }

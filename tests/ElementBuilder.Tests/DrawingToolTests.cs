@@ -61,7 +61,7 @@ namespace ElementBuilder.Tests
         }
 
         [Fact]
-        public void LineToolDropsOnEscapeEndsByEnterWithTheDefaultSymbolAndByDoubleClickInTheLineColour()
+        public void LineToolDropsOnEscapeAndEndsByEnterOrDoubleClickInTheLineColour()
         {
             using (var host = new MapHost())
             {
@@ -80,7 +80,7 @@ namespace ElementBuilder.Tests
                 Assert.Equal(2, host.Elements.Count);
                 Assert.All(host.Elements, e => Assert.IsAssignableFrom<ILineElement>(e));
                 AssertVertices(host.Elements[0].Geometry, 50, 250, 150, 200);
-                Assert.Equal(new LineElementClass().Symbol.Color.RGB, LineRgb(host.Elements[0]));
+                Assert.Equal(ElementToolBarDef.LineColor.RGB, LineRgb(host.Elements[0]));
                 AssertVertices(host.Elements[1].Geometry, 100, 50, 200, 150, 300, 100);
                 Assert.Equal(ElementToolBarDef.LineColor.RGB, LineRgb(host.Elements[1]));
             }
@@ -125,7 +125,7 @@ namespace ElementBuilder.Tests
         }
 
         [Fact]
-        public void RectangleToolDropsOnEscapeEndsByEnterWithTheDefaultSymbolAndByDoubleClickInTheToolbarColours()
+        public void RectangleToolDropsOnEscapeAndEndsByEnterOrDoubleClickInTheToolbarColours()
         {
             using (var host = new MapHost())
             {
@@ -149,8 +149,7 @@ namespace ElementBuilder.Tests
                 }
                 AssertBox(host.Elements[0].Geometry, 20, 30, 120, 90);
                 Assert.Equal(100 * 60, ((IArea)host.Elements[0].Geometry).Area, 6);
-                var fresh = new RectangleElementClass().Symbol;
-                AssertFill(host.Elements[0], fresh.Color, fresh.Outline.Color);
+                AssertFill(host.Elements[0], ElementToolBarDef.FillColor, ElementToolBarDef.LineColor);
                 AssertBox(host.Elements[1].Geometry, 50, 50, 200, 150);
                 Assert.Equal(150 * 100, ((IArea)host.Elements[1].Geometry).Area, 6);
                 AssertFill(host.Elements[1], ElementToolBarDef.FillColor, ElementToolBarDef.LineColor);
@@ -173,6 +172,17 @@ namespace ElementBuilder.Tests
                 AssertBox(element.Geometry, System.Math.Min(x0, x1), System.Math.Min(y0, y1),
                     System.Math.Max(x0, x1), System.Math.Max(y0, y1));
                 AssertFill(element, ElementToolBarDef.FillColor, ElementToolBarDef.LineColor);
+            }
+        }
+
+        [Fact]
+        public void EllipseToolAddsNothingForAClickWithoutADrag()
+        {
+            using (var host = new MapHost())
+            {
+                host.Pick(new DrawEllipticArcElement());
+                host.Click(100, 50);
+                Assert.Empty(host.Elements);
             }
         }
 
@@ -227,6 +237,7 @@ namespace ElementBuilder.Tests
                 Assert.Equal("Along", text.Text);
                 Assert.Equal(ElementToolBarDef.TextSymbol.Color.RGB, text.Symbol.Color.RGB);
                 AssertVertices(host.Elements[0].Geometry, 50, 250, 250, 150);
+                AssertVertices(((ISimpleTextSymbol)text.Symbol).TextPath.Geometry, 50, 250, 250, 150);
             }
         }
 

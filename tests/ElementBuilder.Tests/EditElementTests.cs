@@ -168,6 +168,24 @@ namespace ElementBuilder.Tests
         }
 
         [Theory]
+        [InlineData("line", 150, 100)]
+        [InlineData("rectangle", 150, 50)]
+        public void AClickOnAVertexOrCornerLeavesTheNextDragAMoveOfTheWholeElement(string kind, int x, int y)
+        {
+            using (var host = new MapHost())
+            {
+                IElement element;
+                Picked(host, kind, out element);
+                string moved = Shapes.Pixels(element.Geometry, 30, -20);
+                host.Map.MoveTo(x, y);
+                host.Map.Down(x, y);
+                host.Map.Up(x, y);
+                DragFrom(host, 100, 100, 130, 80);
+                Assert.Equal(moved, Shapes.Pixels(element.Geometry));
+            }
+        }
+
+        [Theory]
         [InlineData("line", "50,100 160,60 250,200")]
         [InlineData("polygon", "100,50 160,60 100,150 50,100")]
         public void DraggingAVertexMovesOnlyThatVertex(string kind, string expected)
