@@ -994,9 +994,8 @@ namespace IXVOTEC.MSRP.ElementBuilder
         {
             if (m_pElement == null)
                 return;
-            // Marker colour is applied only when the element's geometry is a point. The cast to
-            // IMarkerElement assumes every point element here is a marker element.
-            if (m_pElement.Geometry is IPoint)
+            // Marker colour is applied only to a marker element; text also has a point geometry.
+            if (m_pElement is IMarkerElement)
             {
                 IMarkerElement pMarkerElement = m_pElement as IMarkerElement;
 
@@ -1022,8 +1021,8 @@ namespace IXVOTEC.MSRP.ElementBuilder
             if (m_pElement == null)
                 return;
 
-            // Line elements change the line colour. Polygon elements, rectangles included, change
-            // the outline of their fill symbol instead.
+            // Line elements change the line colour. Fill-shape elements, rectangles included, change
+            // the outline of their fill symbol instead; a group has neither.
             if (m_pElement is ILineElement)
             {
                 ILineElement pLineElement = m_pElement as ILineElement;
@@ -1034,7 +1033,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                 m_pGraphicsContainer.UpdateElement(m_pElement);
                 m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGeography, null, null);
             }
-            else if (m_pElement.Geometry is IPolygon)
+            else if (m_pElement is IFillShapeElement)
             {
                 IFillShapeElement pFillShapeElement = m_pElement as IFillShapeElement;
                 IFillSymbol pFillSymbol = pFillShapeElement.Symbol;
@@ -1060,7 +1059,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
             if (m_pElement == null)
                 return;
 
-            if (m_pElement.Geometry is IPolygon)
+            if (m_pElement is IFillShapeElement)
             {
                 IFillShapeElement pFillShapeElement = m_pElement as IFillShapeElement;
                 IFillSymbol pFillSymbol = pFillShapeElement.Symbol;

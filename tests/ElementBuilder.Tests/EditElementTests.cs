@@ -128,6 +128,7 @@ namespace ElementBuilder.Tests
         [InlineData("rectangle", "线颜色", true)]
         [InlineData("rectangle", "面颜色", true)]
         [InlineData("line", "面颜色", false)]
+        [InlineData("text", "点颜色", false)]
         public void AColourPickedOnTheToolbarRecoloursThePickedElementOfItsKind(string kind, string itemText, bool recolours)
         {
             using (var host = new MapHost())
@@ -138,6 +139,23 @@ namespace ElementBuilder.Tests
                 Color picked = Color.FromArgb(10, 200, 30);
                 MapHost.PickColour(Items.Single(i => i.Text == itemText), picked);
                 Assert.Equal(recolours ? ColorTranslator.ToWin32(picked) : before, ColourOf(element, itemText));
+            }
+        }
+
+        [Fact]
+        public void AColourPickedWithAGroupPickedLeavesItsMembersAsTheyAre()
+        {
+            using (var host = new MapHost())
+            {
+                var box = new RectangleElementClass { Geometry = Shapes.Box(50, 50, 150, 150) };
+                var group = new GroupElement();
+                group.AddElement(box);
+                Shapes.Add(host, group, null);
+                host.Pick(new EditElement());
+                host.Click(100, 100);
+                MapHost.PickColour(ElementToolBarDef.LineToolStripItem, Color.Lime);
+                MapHost.PickColour(ElementToolBarDef.FillToolStripItem, Color.Lime);
+                Assert.Equal(new RectangleElementClass().Symbol.Color.RGB, box.Symbol.Color.RGB);
             }
         }
 
