@@ -98,7 +98,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                     ILineSymbol pSym = lineEle.Symbol;
                     pSym.Color = ElementToolBarDef.LineColor;
                     lineEle.Symbol = pSym;
-                    ele.Geometry = (IGeometry)geometry;
+                    ele.Geometry = geometry;
                     m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
                     m_pActiveView.GraphicsContainer.AddElement(ele, 0);//在地图上添加注记
                     m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);

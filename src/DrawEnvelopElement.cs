@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Windows.Forms;
 using IXVOTEC.MSRP.BaseCommandAndTool;
 using ESRI.ArcGIS.Carto;
 using ESRI.ArcGIS.Display;
@@ -76,9 +77,6 @@ namespace IXVOTEC.MSRP.ElementBuilder
                 IEnvelope pEnv = m_pNewEnvelopeFeedback.Stop();
                 if (pEnv != null && !pEnv.IsEmpty)
                 {
-                    // The element created here is discarded, because pEle is replaced by prec
-                    // below.
-                    IElement pEle = new RectangleElementClass();
                     IFillShapeElement prec = new RectangleElementClass();
                     // The symbol is read, changed and assigned back, so the toolbar fill and line
                     // colours reach the element.
@@ -88,9 +86,9 @@ namespace IXVOTEC.MSRP.ElementBuilder
                     pLineSymbol.Color = ElementToolBarDef.LineColor;
                     fillSymbol.Outline = pLineSymbol;
                     prec.Symbol = fillSymbol;
-                    pEle = prec as IElement;
+                    IElement pEle = prec as IElement;
                     //设置矩形的空间位置
-                    pEle.Geometry = (IGeometry)pEnv;
+                    pEle.Geometry = pEnv;
                     m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
                     m_pActiveView.GraphicsContainer.AddElement(pEle, 0);
                     m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
@@ -105,7 +103,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
         public override void OnKeyDown(int keyCode, int shift)
         {
             //enter键;把绘制的结果保存
-            if (keyCode == 13)
+            if (keyCode == (int)Keys.Enter)
             {
                 if (m_pNewEnvelopeFeedback != null)
                 {
@@ -121,7 +119,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                         pLineSymbol.Color = ElementToolBarDef.LineColor;
                         fillSymbol.Outline = pLineSymbol;
                         prec.Symbol = fillSymbol;
-                        pEle.Geometry = (IGeometry)penv;
+                        pEle.Geometry = penv;
                         //刷新界面
                         m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
                         //增加矩形
@@ -133,7 +131,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                 }
             }
             //esc键：放弃绘制
-            if (keyCode == 27)
+            if (keyCode == (int)Keys.Escape)
             {
                 if (m_pNewEnvelopeFeedback != null)
                 {

@@ -1,6 +1,7 @@
 namespace IXVOTEC.MSRP.ElementBuilder
 {
     using System.Drawing;
+    using System.Windows.Forms;
 
     using ESRI.ArcGIS.Geometry;
     using ESRI.ArcGIS.Carto;
@@ -113,8 +114,8 @@ namespace IXVOTEC.MSRP.ElementBuilder
 
         public override void OnKeyDown(int keyCode, int shift)
         {
-            // Enter (13) finishes the line like a double-click, in the toolbar line colour.
-            if (keyCode == 13)
+            // Enter finishes the line like a double-click, in the toolbar line colour.
+            if (keyCode == (int)Keys.Enter)
             {
                 if (m_pNewLineFeedback != null)
                 {
@@ -138,8 +139,8 @@ namespace IXVOTEC.MSRP.ElementBuilder
                 }
             }
 
-            // Escape (27) stops the feedback and discards the geometry without adding an element.
-            if (keyCode == 27)
+            // Escape stops the feedback and discards the geometry without adding an element.
+            if (keyCode == (int)Keys.Escape)
             {
                 if (m_pNewLineFeedback != null)
                 {

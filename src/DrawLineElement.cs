@@ -117,7 +117,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
         public override void OnKeyDown(int keyCode, int shift)
         {
             //enter键;把绘制的结果保存
-            if (keyCode == 13)
+            if (keyCode == (int)Keys.Enter)
             {
                 if (m_pNewLineFeedback != null)
                 {
@@ -142,7 +142,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                 }
             }
             //esc键：放弃绘制
-            if (keyCode == 27)
+            if (keyCode == (int)Keys.Escape)
             {
                 if (m_pNewLineFeedback != null)
                 {

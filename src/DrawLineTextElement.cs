@@ -94,10 +94,9 @@ namespace IXVOTEC.MSRP.ElementBuilder
             m_pTextboxInput.Text = "";
             m_pTextboxInput.Visible = true;
             m_pTextboxInput.Focus();
-            String pText = "";
             // The element is added with empty text; the real text is filled in later by the
             // textbox's Leave or KeyDown handler.
-            textElement.Text = pText;
+            textElement.Text = "";
             IElement pElement = textElement as IElement;
             m_Element = pElement;
             pElement.Geometry = pGeometry;
@@ -136,9 +135,8 @@ namespace IXVOTEC.MSRP.ElementBuilder
         }
         private void m_pTextboxInput_KeyDown(object sender, KeyEventArgs e)
         {
-            // Key value 13 is Enter and 27 is Escape; both commit the trimmed text, so Escape does
-            // not cancel the entry.
-            if (e.KeyValue == 13 || e.KeyValue == 27)//当输入文本框时，按回车和退出将element的text设为输入的text
+            // Enter and Escape both commit the trimmed text, so Escape does not cancel the entry.
+            if (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Escape)//当输入文本框时，按回车和退出将element的text设为输入的text
             {
                 ITextElement textElement = m_Element as ITextElement;
                 if (m_Element != null)

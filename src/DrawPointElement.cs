@@ -71,11 +71,9 @@ namespace IXVOTEC.MSRP.ElementBuilder
             IMarkerSymbol pMarkerSymbol = pMarkerElement.Symbol;
             pMarkerSymbol.Color = ElementToolBarDef.MarkerColor;
             pMarkerElement.Symbol = pMarkerSymbol;
-            // This second MarkerElementClass is discarded; pEle ends up being pMarkerElement.
-            IElement pEle = new MarkerElementClass();
-            pEle = pMarkerElement as IElement;
+            IElement pEle = pMarkerElement as IElement;
             //设置当前element挺高的位置
-            pEle.Geometry = (IGeometry)pPoint;
+            pEle.Geometry = pPoint;
             m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewForeground, null, null);
             //增加标记点
             m_pActiveView.GraphicsContainer.AddElement(pEle, 0);

@@ -19,7 +19,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
         /// <summary>
         /// 文本框
         /// </summary>
-        private TextBox m_psTextboxInput = null;
+        private TextBox m_pTextboxInput = null;
 
         /// <summary>
         /// 按钮标题
@@ -82,46 +82,46 @@ namespace IXVOTEC.MSRP.ElementBuilder
         public override void CreateMore()
         {
             //添加文本框
-            m_psTextboxInput = new TextBox();                                               //以代码形式来添加控件
+            m_pTextboxInput = new TextBox();                                               //以代码形式来添加控件
             // The box stays hidden until a map click places it.
-            m_psTextboxInput.Visible = false;
-            m_psTextboxInput.KeyDown += new KeyEventHandler(m_psTextboxInput_KeyDown);
-            m_psTextboxInput.Leave += new EventHandler(m_psTextboxInput_Leave);
-            m_pMapControl.Controls.Add(m_psTextboxInput);        
+            m_pTextboxInput.Visible = false;
+            m_pTextboxInput.KeyDown += new KeyEventHandler(m_pTextboxInput_KeyDown);
+            m_pTextboxInput.Leave += new EventHandler(m_pTextboxInput_Leave);
+            m_pMapControl.Controls.Add(m_pTextboxInput);        
         }
 
         /// <summary>
         /// Leave can follow a KeyDown commit, so the same text may be written twice; the result is
         /// unchanged.
         /// </summary>
-        void m_psTextboxInput_Leave(object sender, EventArgs e)
+        void m_pTextboxInput_Leave(object sender, EventArgs e)
         {
             ITextElement pTextElement = m_Element as ITextElement;
             // m_Element is null only before the first click; afterwards it holds the latest text
             // element, so a later commit writes to the newest annotation only.
             if (m_Element != null)
             {
-                pTextElement.Text = m_psTextboxInput.Text.Trim();
+                pTextElement.Text = m_pTextboxInput.Text.Trim();
             }
 
-            m_psTextboxInput.Visible = false;
+            m_pTextboxInput.Visible = false;
             m_pActiveView.Refresh();
         }
 
-        void m_psTextboxInput_KeyDown(object sender, KeyEventArgs e)
+        void m_pTextboxInput_KeyDown(object sender, KeyEventArgs e)
         {
-            // Key code 13 is Enter and 27 is Escape; both commit the trimmed text, so Escape does
-            // not discard what was typed.
-            if (e.KeyValue == 13 || e.KeyValue == 27)
+            // Enter and Escape both commit the trimmed text, so Escape does not discard what was
+            // typed.
+            if (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Escape)
             {
                 //判断文本元素是否为空
-                ITextElement pTextElememt = m_Element as ITextElement;
+                ITextElement pTextElement = m_Element as ITextElement;
                 if (m_Element != null)
                 {
-                    pTextElememt.Text = m_psTextboxInput.Text.Trim();
+                    pTextElement.Text = m_pTextboxInput.Text.Trim();
                 }
 
-                m_psTextboxInput.Visible = false;
+                m_pTextboxInput.Visible = false;
                 m_pActiveView.Refresh();
             }
         }
@@ -136,40 +136,36 @@ namespace IXVOTEC.MSRP.ElementBuilder
         public override void OnMouseDown(int button, int shift, int x, int y)
         {
             //将屏幕坐标转换为图面坐标
-            IPoint pFoot = m_pActiveView.ScreenDisplay.DisplayTransformation.ToMapPoint(x, y);
-
-            //将图面坐标转换为IGeometry对象
-            IGeometry pGeo = pFoot;
+            IPoint pPoint = m_pActiveView.ScreenDisplay.DisplayTransformation.ToMapPoint(x, y);
 
             //初始化TextElement对象
-            ITextElement pText = new TextElementClass();
-            pText.Symbol = ElementToolBarDef.TextSymbol;
+            ITextElement pTextElement = new TextElementClass();
+            pTextElement.Symbol = ElementToolBarDef.TextSymbol;
 
             // The box is placed at the clicked pixel, relative to the map control it was added to
             // in CreateMore.
-            m_psTextboxInput.Top = y;
-            m_psTextboxInput.Left = x;
-            m_psTextboxInput.Text = "";
-            m_psTextboxInput.Visible = true;
+            m_pTextboxInput.Top = y;
+            m_pTextboxInput.Left = x;
+            m_pTextboxInput.Text = "";
+            m_pTextboxInput.Visible = true;
             // Focus moves to the box, so clicking elsewhere raises Leave and commits the text.
-            m_psTextboxInput.Focus();
+            m_pTextboxInput.Focus();
 
             //设置默认文本
-            string srtText = "";
-            pText.Text = srtText;
+            pTextElement.Text = "";
 
-            IElement psElenent = pText as IElement;
+            IElement pElement = pTextElement as IElement;
             // The reference is kept so the input box handlers can set the text later.
-            m_Element = psElenent;
-            psElenent.Geometry = pGeo;
+            m_Element = pElement;
+            pElement.Geometry = pPoint;
 
             //添加图形元素，绘制Text
-            IGraphicsContainer pGra = m_pActiveView as IGraphicsContainer;
+            IGraphicsContainer pGraphicsContainer = m_pActiveView as IGraphicsContainer;
             m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
             // The element is added at index zero with empty text, so it sits in the graphics
             // container before any text is typed; an uncommitted box leaves an empty annotation
             // behind.
-            pGra.AddElement(psElenent, 0);
+            pGraphicsContainer.AddElement(pElement, 0);
             m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
         }
 
@@ -181,8 +177,8 @@ namespace IXVOTEC.MSRP.ElementBuilder
         {
             // The box is removed from the map control when the tool is deactivated, and CreateMore
             // adds a fresh one.
-            if (m_psTextboxInput != null)
-                m_pMapControl.Controls.Remove(m_psTextboxInput);
+            if (m_pTextboxInput != null)
+                m_pMapControl.Controls.Remove(m_pTextboxInput);
             return true;
         }
     }
