@@ -11,15 +11,15 @@ namespace IXVOTEC.MSRP.ElementBuilder
     public class EditElement : BaseTool
     {
 
-        private ESRI.ArcGIS.Display.IScreenDisplay m_pScreenDisplay = null;
-        private ESRI.ArcGIS.Display.IDisplayFeedback m_pDisplayFeedback = null;
-        private ESRI.ArcGIS.Carto.IElement m_pElement = null;
-        private ESRI.ArcGIS.Carto.IGraphicsContainer m_pGraphicsContainer = null;
-        private ESRI.ArcGIS.Carto.IEnumElement m_pEnumElement = null; //保存鼠标位置的Element集合
-        private ESRI.ArcGIS.Geometry.IPoint m_pNewPoint = null;
-        private ESRI.ArcGIS.Display.IPolygonMovePointFeedback m_pPolygonMovePF = null; //多边形结点移动反馈接口
-        private ESRI.ArcGIS.Display.ILineMovePointFeedback m_pLineMovePF = null;   //线元素移动结点反馈接口
-        private ESRI.ArcGIS.Display.IResizeEnvelopeFeedback m_pResEnvelopeFB = null; //矩形元素移动结点的反馈接口
+        private IScreenDisplay m_pScreenDisplay = null;
+        private IDisplayFeedback m_pDisplayFeedback = null;
+        private IElement m_pElement = null;
+        private IGraphicsContainer m_pGraphicsContainer = null;
+        private IEnumElement m_pEnumElement = null; //保存鼠标位置的Element集合
+        private IPoint m_pNewPoint = null;
+        private IPolygonMovePointFeedback m_pPolygonMovePF = null; //多边形结点移动反馈接口
+        private ILineMovePointFeedback m_pLineMovePF = null;   //线元素移动结点反馈接口
+        private IResizeEnvelopeFeedback m_pResEnvelopeFB = null; //矩形元素移动结点的反馈接口
 
         Int32 m_lngSegIndex = 0;   //顶点索引
         Boolean m_IsInTol = false;
@@ -79,7 +79,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
         public override void OnKeyDown(int keyCode, int shift)
         {
             // 删除元素
-            if (!(keyCode != 46 || m_pElement == null))
+            if (keyCode == (int)Keys.Delete && m_pElement != null)
             {
                 m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGeography, null, null); 
                 m_pGraphicsContainer.DeleteElement(m_pElement);
@@ -91,10 +91,10 @@ namespace IXVOTEC.MSRP.ElementBuilder
 
         public override void OnMouseDown(int button, int shift, int x, int y)
         {
-            // Map point of the press is kept in pOldMouseDownPoint so OnMouseUp can tell a plain
+            // Map point of the press is kept in m_pMouseDownPoint so OnMouseUp can tell a plain
             // click from a drag.
             IPoint pPoint = m_pScreenDisplay.DisplayTransformation.ToMapPoint(x, y);
-            pOldMouseDownPoint = pPoint;
+            m_pMouseDownPoint = pPoint;
             IElement hitElement;
 
             // With nothing selected, the press only picks an element (else branch below). With a
@@ -102,7 +102,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
             // again, depending on the flags set by the last OnMouseMove.
             if (m_pElement != null)
             {
-                IGeometry m_Geometry = m_pElement.Geometry;
+                IGeometry pGeometry = m_pElement.Geometry;
                 // Text is tested before geometry because a text element's geometry is also a
                 // point. Text is never dragged here; a left press only picks again.
                 if (m_pElement is ITextElement) // 文字元素
@@ -124,7 +124,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                         }
                     }
                 }
-                else if (m_Geometry is IPoint) // 点元素
+                else if (pGeometry is IPoint) // 点元素
                 {
                     // m_IsRightButtonDown is true only for the first press after the context menu
                     // was shown, so that press never starts a drag. It is cleared at the end of
@@ -136,7 +136,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                         IMovePointFeedback pMovePF = m_pDisplayFeedback as IMovePointFeedback;
                         // The feedback started here is fed by OnMouseMove while the left button is
                         // held, and stopped and written back in OnMouseUp.
-                        pMovePF.Start(m_Geometry as IPoint, pPoint);
+                        pMovePF.Start(pGeometry as IPoint, pPoint);
                     }
                     else if (!m_IsCanMove && button == 1 && !m_IsRightButtonDown) // 重新选择元素
                     {
@@ -152,13 +152,13 @@ namespace IXVOTEC.MSRP.ElementBuilder
                         }
                     }
                 }
-                else if (m_Geometry is IPolyline) // 线元素
+                else if (pGeometry is IPolyline) // 线元素
                 {
                     // The vertex drag has priority over the whole-line drag. OnMouseMove never
                     // leaves both flags true for a line.
                     if (m_IsVertexSelect && button == 1 && !m_IsRightButtonDown) // 开始移动结点
                     {
-                        IPolyline pPolyline = (IPolyline)m_Geometry;
+                        IPolyline pPolyline = (IPolyline)pGeometry;
                         m_pLineMovePF = new LineMovePointFeedbackClass();
                         m_pLineMovePF.Display = m_pScreenDisplay;
                         // m_lngSegIndex is the segment index from the last vertex hit test, used
@@ -170,7 +170,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                         m_pDisplayFeedback = new MoveLineFeedbackClass();
                         m_pDisplayFeedback.Display = m_pScreenDisplay;
                         IMoveLineFeedback pMovePF = (IMoveLineFeedback)m_pDisplayFeedback;
-                        pMovePF.Start((IPolyline)m_Geometry, pPoint);
+                        pMovePF.Start((IPolyline)pGeometry, pPoint);
                     }
                     // This runs with any button and only when the cursor is away from the line.
                     // Near the line the selection is kept, so a right click there reaches the menu
@@ -189,7 +189,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                         }
                     }
                 }
-                else if (m_pElement is IRectangleElement || m_Geometry is IEnvelope) // 矩形元素
+                else if (m_pElement is IRectangleElement || pGeometry is IEnvelope) // 矩形元素
                 {
                     if (!m_IsVertexSelect && !m_IsCanMove && !m_IsInTol) // 重新选择元素
                     {
@@ -220,14 +220,14 @@ namespace IXVOTEC.MSRP.ElementBuilder
                         m_pDisplayFeedback = new MoveEnvelopeFeedbackClass();
                         m_pDisplayFeedback.Display = m_pScreenDisplay;
                         IMoveEnvelopeFeedback pMovePF = (IMoveEnvelopeFeedback)m_pDisplayFeedback;
-                        pMovePF.Start(m_Geometry.Envelope, pPoint);
+                        pMovePF.Start(pGeometry.Envelope, pPoint);
                     }
                 }
-                else if (m_Geometry is Polygon) // 多边形元素
+                else if (pGeometry is Polygon) // 多边形元素
                 {
                     if (m_IsVertexSelect && button == 1 && !m_IsRightButtonDown) // 开始移动多边形结点
                     {
-                        IPolygon pPolygon = (IPolygon)m_Geometry;
+                        IPolygon pPolygon = (IPolygon)pGeometry;
                         m_pPolygonMovePF = new PolygonMovePointFeedbackClass();
                         m_pPolygonMovePF.Display = m_pScreenDisplay;
                         m_pPolygonMovePF.Start(pPolygon, m_lngSegIndex, pPoint);
@@ -237,7 +237,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                         m_pDisplayFeedback = new MovePolygonFeedbackClass();
                         m_pDisplayFeedback.Display = m_pScreenDisplay;
                         IMovePolygonFeedback pMovePF = (IMovePolygonFeedback)m_pDisplayFeedback;
-                        pMovePF.Start((IPolygon)m_Geometry, pPoint);
+                        pMovePF.Start((IPolygon)pGeometry, pPoint);
                     }
                     if (!m_IsVertexSelect && !m_IsCanMove && !m_IsInTol) // 重新选择元素
                     {
@@ -316,7 +316,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
             if (m_pElement == null)
                 return;
 
-            IGeometry m_Geometry = m_pElement.Geometry;
+            IGeometry pGeometry = m_pElement.Geometry;
 
             // 鼠标所在位置地图坐标
             IPoint pMapPoint = m_pScreenDisplay.DisplayTransformation.ToMapPoint(x, y);
@@ -327,7 +327,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                 return;
             }
 
-            if (m_Geometry is IPoint) // 检索是否进入到移动区域
+            if (pGeometry is IPoint) // 检索是否进入到移动区域
             {
                 // A drag in progress takes all moves while the left button is down. The hover test
                 // below runs only when no drag is active.
@@ -338,7 +338,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                 }
                 // The point counts as grabbed within Extent.Width/200 of it. For a view 3000 map
                 // units wide that is 15 map units.
-                if (IsNearToFeature(pMapPoint, m_Geometry as IPoint, m_pActiveView)) //单击左键移动
+                if (IsNearToFeature(pMapPoint, pGeometry as IPoint, m_pActiveView)) //单击左键移动
                 {
                     m_MouseCursor = ResIco.cui_allMove.Handle.ToInt32();
                     m_IsCanMove = true;
@@ -350,7 +350,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                 }
                 return;
             }
-            else if (m_Geometry is IPolyline) //线要素和多边形的结点
+            else if (pGeometry is IPolyline) //线要素和多边形的结点
             {
                 // The vertex feedback is checked before the whole-element feedback. Only one of
                 // them is started per press.
@@ -365,9 +365,8 @@ namespace IXVOTEC.MSRP.ElementBuilder
                     return;
                 }
 
-                IPolyline pPolyline = m_Geometry as IPolyline;
+                IPolyline pPolyline = pGeometry as IPolyline;
                 IHitTest pHitTest = pPolyline as IHitTest;    // 用于判定接近顶点的碰撞
-                IPointCollection pPointCol = pPolyline as IPointCollection; //多边形顶点
 
                 IPoint pHitPoint = new PointClass(); // 最近的碰撞点
                 double dblHitDist = -1;             // 最近碰撞点的距离
@@ -376,12 +375,12 @@ namespace IXVOTEC.MSRP.ElementBuilder
                 Boolean blnRightSide = false;       // 碰撞点是否在线部件右边
 
                 //生成容差范围大小的矩形--用tolerance
-                bool pHit = pHitTest.HitTest(pMapPoint,
+                bool blnHit = pHitTest.HitTest(pMapPoint,
                    m_pActiveView.Extent.Width / 150,
                    esriGeometryHitPartType.esriGeometryPartVertex,
                    pHitPoint, ref dblHitDist,
                    ref intHitPartIndex, ref intHitSegmentIndex, ref blnRightSide);
-                if (pHit)
+                if (blnHit)
                 {
                     // The hit segment index is kept as the vertex index for the drag in
                     // OnMouseDown and for "删除节点".
@@ -398,15 +397,15 @@ namespace IXVOTEC.MSRP.ElementBuilder
                     // No vertex was hit. The element can be moved when the line itself is within
                     // Width/150. m_IsInTol needs the closer Width/200 and enables "插入节点" in the
                     // menu.
-                    double dblmMinDis = GetDistenceBetweenTwoGeo(m_Geometry, pMapPoint);
+                    double dblMinDis = GetDistanceBetweenTwoGeo(pGeometry, pMapPoint);
 
-                    if (dblmMinDis < m_pActiveView.Extent.Width / 150)
+                    if (dblMinDis < m_pActiveView.Extent.Width / 150)
                     {
                         m_MouseCursor = ResIco.cui_allMove.Handle.ToInt32();
                         m_IsCanMove = true;
-                        // m_Geometry and pPolyline are the same object, so this measures the same
+                        // pGeometry and pPolyline are the same object, so this measures the same
                         // distance again against the tighter bound.
-                        if (GetDistenceBetweenTwoGeo(pPolyline, pMapPoint) < m_pActiveView.Extent.Width / 200)
+                        if (GetDistanceBetweenTwoGeo(pPolyline, pMapPoint) < m_pActiveView.Extent.Width / 200)
                             m_IsInTol = true;
                         else
                             m_IsInTol = false;
@@ -421,7 +420,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                     }
                 }
             }
-            else if ((m_Geometry is IEnvelope) || m_pElement is IRectangleElement) // 矩形元素
+            else if ((pGeometry is IEnvelope) || m_pElement is IRectangleElement) // 矩形元素
             {
                 // The resize feedback is checked before the move feedback, in the same order they
                 // are stopped in OnMouseUp.
@@ -437,9 +436,8 @@ namespace IXVOTEC.MSRP.ElementBuilder
                     return;
                 }
 
-                IEnvelope pEnvelope = m_Geometry.Envelope;
+                IEnvelope pEnvelope = pGeometry.Envelope;
                 IHitTest pHitTest = pEnvelope as IHitTest;    // 用于判定接近顶点的碰撞
-                IPointCollection pPointCol = m_Geometry as IPointCollection;
                 IPoint pHitPoint = new PointClass(); // 最近的碰撞点
                 double dblHitDist = -1;             // 最近碰撞点的距离
                 Int32 intHitPartIndex = -1;         // 碰撞点所在线的部分索引
@@ -447,12 +445,12 @@ namespace IXVOTEC.MSRP.ElementBuilder
                 Boolean blnRightSide = false;       // 碰撞点是否在线部件右边
 
                 //生成容差范围大小的矩形--用tolerance
-                bool pHit = pHitTest.HitTest(pMapPoint,
+                bool blnHit = pHitTest.HitTest(pMapPoint,
                     m_pActiveView.Extent.Width / 200,
                     esriGeometryHitPartType.esriGeometryPartVertex,
                     pHitPoint, ref dblHitDist,
                     ref intHitPartIndex, ref intHitSegmentIndex, ref blnRightSide);
-                if (pHit)
+                if (blnHit)
                 {
                     m_lngSegIndex = intHitSegmentIndex;
                     m_IsVertexSelect = true;
@@ -474,11 +472,11 @@ namespace IXVOTEC.MSRP.ElementBuilder
                 else//移动矩形元素元素
                 {
                     m_IsVertexSelect = false;
-                    double dblmMinDis = GetDistenceBetweenTwoGeo(m_Geometry, pMapPoint);
+                    double dblMinDis = GetDistanceBetweenTwoGeo(pGeometry, pMapPoint);
 
                     // The distance from a polygon to a point inside it is zero, so any point
                     // inside the rectangle or within Width/200 of it allows a move.
-                    if (dblmMinDis < m_pActiveView.Extent.Width / 200)
+                    if (dblMinDis < m_pActiveView.Extent.Width / 200)
                     {
                         m_MouseCursor = ResIco.cui_allMove.Handle.ToInt32();
                         m_IsCanMove = true;
@@ -486,7 +484,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                         // has a large value and gets only move. A point near an edge also sets
                         // m_IsVertexSelect, which makes the next left press resize instead of
                         // move.
-                        if (GetDistanceToBoundary(m_Geometry as IPolygon, pMapPoint) < m_pActiveView.Extent.Width / 200)
+                        if (GetDistanceToBoundary(pGeometry as IPolygon, pMapPoint) < m_pActiveView.Extent.Width / 200)
                         {
                             m_IsInTol = true;
                             m_IsVertexSelect = true;
@@ -504,7 +502,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                     }
                 }
             }
-            else if (m_Geometry is IPolygon)
+            else if (pGeometry is IPolygon)
             {
                 if (m_pPolygonMovePF != null && button == 1) // 左键按下连续移动多边形结点
                 {
@@ -518,9 +516,8 @@ namespace IXVOTEC.MSRP.ElementBuilder
                     return;
                 }
 
-                IPolygon pPolygon = m_Geometry as IPolygon;
+                IPolygon pPolygon = pGeometry as IPolygon;
                 IHitTest pHitTest = pPolygon as IHitTest;    // 用于判定接近顶点的碰撞
-                IPointCollection pPointCol = m_Geometry as IPointCollection;
                 IPoint pHitPoint = new PointClass(); // 最近的碰撞点
                 double dblHitDist = -1;              // 最近碰撞点的距离
                 Int32 intHitPartIndex = -1;          // 碰撞点所在线的部分索引
@@ -528,12 +525,12 @@ namespace IXVOTEC.MSRP.ElementBuilder
                 Boolean blnRightSide = false;        // 碰撞点是否在线部件右边
 
                 //生成容差范围大小的矩形--用tolerance
-                bool pHit = pHitTest.HitTest(pMapPoint,
+                bool blnHit = pHitTest.HitTest(pMapPoint,
                     m_pActiveView.Extent.Width / 150,
                     esriGeometryHitPartType.esriGeometryPartVertex,
                     pHitPoint, ref dblHitDist,
                     ref intHitPartIndex, ref intHitSegmentIndex, ref blnRightSide);
-                if (pHit)
+                if (blnHit)
                 {
                     m_lngSegIndex = intHitSegmentIndex;
                     m_IsVertexSelect = true;
@@ -545,17 +542,17 @@ namespace IXVOTEC.MSRP.ElementBuilder
                 else//移动多边形元素元素
                 {
                     m_IsVertexSelect = false;
-                    double dblmMinDis = GetDistenceBetweenTwoGeo(m_Geometry, pMapPoint);
+                    double dblMinDis = GetDistanceBetweenTwoGeo(pGeometry, pMapPoint);
 
                     // The move threshold here is Width/200, tighter than the vertex radius. A
                     // point just outside a vertex hit but within Width/150 of the outline is
                     // therefore not grabbed.
-                    if (dblmMinDis < m_pActiveView.Extent.Width / 200)
+                    if (dblMinDis < m_pActiveView.Extent.Width / 200)
                     {
 
                         m_MouseCursor = ResIco.cui_allMove.Handle.ToInt32();
                         m_IsCanMove = true;
-                        // Inside the polygon dblmMinDis is zero, so this extra test on the outline
+                        // Inside the polygon dblMinDis is zero, so this extra test on the outline
                         // decides whether "插入节点" is offered. Only points within Width/200 of an
                         // edge qualify.
                         if (GetDistanceToBoundary(pPolygon, pMapPoint) < m_pActiveView.Extent.Width / 200)
@@ -584,8 +581,8 @@ namespace IXVOTEC.MSRP.ElementBuilder
 
             // 左键单击未移动时不做处理: a feedback that the press started is dropped
             if (m_pElement != null && button == 1 &&
-                Math.Abs(point.X - pOldMouseDownPoint.X) < 0.01f &&
-                Math.Abs(point.Y - pOldMouseDownPoint.Y) < 0.01f)
+                Math.Abs(point.X - m_pMouseDownPoint.X) < 0.01f &&
+                Math.Abs(point.Y - m_pMouseDownPoint.Y) < 0.01f)
             {
                 m_pDisplayFeedback = null;
                 m_pLineMovePF = null;
@@ -597,7 +594,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
             if (m_pElement == null)
                 return;
 
-            IGeometry m_Geometry = m_pElement.Geometry;
+            IGeometry pGeometry = m_pElement.Geometry;
             if (m_pElement is ITextElement)
             {
                 // Right click on text: node items are disabled, and delete and symbol items are
@@ -608,13 +605,12 @@ namespace IXVOTEC.MSRP.ElementBuilder
                     mnuDeleteNode.Enabled = false;
                     mnuDeleteElement.Enabled = true;
                     mnuSymbolSetting.Enabled = true;
-                    mnuDeleteElement.Enabled = true;
 
                     m_RightButton.Show(m_pMapControl, m_MDPoint);
                 }
                 return;
             }
-            else if (m_Geometry is IPoint)
+            else if (pGeometry is IPoint)
             {
                 if (button == 1) // 左键放开--结束当前移动元素(点)并保存
                 {
@@ -653,7 +649,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                 }
                 return;
             }
-            else if (m_Geometry is IPolyline)
+            else if (pGeometry is IPolyline)
             {
                 if (button == 1) // 左键放开--结束当前移动元素(线或结点)并保存
                 {
@@ -719,7 +715,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                     return;
                 }
             }
-            else if ((m_Geometry is IEnvelope) || m_pElement is IRectangleElement) // 矩形元素
+            else if ((pGeometry is IEnvelope) || m_pElement is IRectangleElement) // 矩形元素
             {
                 if (button == 1) // 左键放开--结束当前移动元素(多边形或结点)并保存
                 {
@@ -795,7 +791,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                     return;
                 }
             }
-            else if (m_Geometry is IPolygon)
+            else if (pGeometry is IPolygon)
             {
                 if (button == 1) // 左键放开--结束当前移动元素(多边形或结点)并保存
                 {
@@ -897,7 +893,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
         /// Set on every press and read on release. Only with a selected element and the left button
         /// does OnMouseUp use it.
         /// </summary>
-        private IPoint pOldMouseDownPoint = null;
+        private IPoint m_pMouseDownPoint = null;
 
         /// <summary>
         /// Setup run after the map is bound. m_pScreenDisplay must be set here before any mouse
@@ -1327,9 +1323,9 @@ namespace IXVOTEC.MSRP.ElementBuilder
         /// <summary>
         /// 获取鼠标位置下的元素
         /// </summary>
-        private ESRI.ArcGIS.Carto.IElement GetHitElement(ESRI.ArcGIS.Geometry.IPoint pPoint)
+        private IElement GetHitElement(IPoint pPoint)
         {
-            ESRI.ArcGIS.Carto.IMap pMap = m_pActiveView.FocusMap;
+            IMap pMap = m_pActiveView.FocusMap;
             m_pGraphicsContainer = pMap as IGraphicsContainer;
 
             // 选择元素
@@ -1339,7 +1335,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
             // gives an empty envelope.
             IEnvelope pEnvelope = pRubberBand.TrackNew(m_pActiveView.ScreenDisplay, null) as IEnvelope;
 
-            IEnumElement pEnumElement = new SimpleElementSelectionClass();
+            IEnumElement pEnumElement;
             if (pEnvelope.IsEmpty)
             {
                 // For a click, the search radius is Width/200 of the current view. Example: a view
@@ -1381,13 +1377,13 @@ namespace IXVOTEC.MSRP.ElementBuilder
         /// <param name="pGeometryOne"></param>
         /// <param name="pGeometryOther"></param>
         /// <returns></returns>
-        private double GetDistenceBetweenTwoGeo(IGeometry pGeometryOne, IGeometry pGeometryOther)
+        private double GetDistanceBetweenTwoGeo(IGeometry pGeometryOne, IGeometry pGeometryOther)
         {
             IProximityOperator pProximity = pGeometryOne as IProximityOperator;
             //用邻近算子返回最近点
-            double dblDistence = pProximity.ReturnDistance(pGeometryOther);
+            double dblDistance = pProximity.ReturnDistance(pGeometryOther);
 
-            return dblDistence;
+            return dblDistance;
         }
 
         /// <summary>
@@ -1403,21 +1399,21 @@ namespace IXVOTEC.MSRP.ElementBuilder
             ICurve pCurve = pPolyline as ICurve;
 
             IPoint pPointOn = new PointClass();
-            double dblDistence = -1;
-            bool Right = false;
+            double dblDistance = -1;
+            bool blnRightSide = false;
 
             double distAlongCurve = -1;
             // No segment extension is used, so the nearest point always lies on the real outline.
-            pCurve.QueryPointAndDistance(esriSegmentExtension.esriNoExtension, pPoint, false, pPointOn, ref distAlongCurve, ref dblDistence, ref Right);
-            return dblDistence;
+            pCurve.QueryPointAndDistance(esriSegmentExtension.esriNoExtension, pPoint, false, pPointOn, ref distAlongCurve, ref dblDistance, ref blnRightSide);
+            return dblDistance;
         }
 
         /// <summary>
         /// 用来判断是否接近元素
         /// </summary>
-        private bool IsNearToFeature(IPoint pPoint, IPoint Ppoint2, IActiveView pActiveView)
+        private bool IsNearToFeature(IPoint pPoint, IPoint pPoint2, IActiveView pActiveView)
         {
-            if (TwoPointDistance(pPoint, Ppoint2) < pActiveView.Extent.Width / 200)
+            if (TwoPointDistance(pPoint, pPoint2) < pActiveView.Extent.Width / 200)
                 return true;
             else
                 return false;
