@@ -24,7 +24,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
         private System.Windows.Forms.ToolStripItem mnuGroup = null;
         private System.Windows.Forms.ToolStripItem mnuUnGroup = null;
         private System.Windows.Forms.ToolStripItem mnuIntersection = null;
-        private System.Windows.Forms.ToolStripItem mnuSysmbol = null;
+        private System.Windows.Forms.ToolStripItem mnuSymbol = null;
         private System.Windows.Forms.ToolStripItem mnuDeleteElement = null;
         private System.Windows.Forms.ToolStripItem mnuZoomToCurElement = null;
         private System.Windows.Forms.ToolStripItem muFullExtent = null;
@@ -49,88 +49,88 @@ namespace IXVOTEC.MSRP.ElementBuilder
         {
             this.m_pScreenDisplay = this.m_pActiveView.ScreenDisplay;
 
-            ToolStripItem tItem = (ToolStripItem)new ToolStripSeparator();
+            ToolStripItem tItem = new ToolStripSeparator();
             this.m_RightButton.Items.Add(tItem);
 
-            tItem = (ToolStripItem)new ToolStripButton("求交");
-            tItem.Name = "mnuIntersection";
-            tItem.Click += new EventHandler(this.mnuIntersection_Click);
-            this.m_RightButton.Items.Add(tItem);
+            this.mnuIntersection = new ToolStripButton("求交");
+            this.mnuIntersection.Name = "mnuIntersection";
+            this.mnuIntersection.Click += new EventHandler(this.mnuIntersection_Click);
+            this.m_RightButton.Items.Add(this.mnuIntersection);
 
-            this.mnuUnion = (ToolStripItem)new ToolStripButton("合并");
+            this.mnuUnion = new ToolStripButton("合并");
             this.mnuUnion.Name = "mnuUnion";
             this.mnuUnion.Click += new EventHandler(this.mnuUnion_Click);
             this.m_RightButton.Items.Add(this.mnuUnion);
 
             //添加分组命令
-            this.mnuGroup = (ToolStripItem)new ToolStripButton("分组");
+            this.mnuGroup = new ToolStripButton("分组");
             this.mnuGroup.Name = "mnuGroup";
             this.mnuGroup.Click += new EventHandler(this.mnuGroup_Click);
             this.m_RightButton.Items.Add(this.mnuGroup);
              
 
             //添加取消分组命令
-            this.mnuUnGroup = (ToolStripItem)new ToolStripButton("打散");
+            this.mnuUnGroup = new ToolStripButton("打散");
             this.mnuUnGroup.Name = "mnuUnGroup";
             this.mnuUnGroup.Click += new EventHandler(this.mnuUnGroup_Click);
             this.m_RightButton.Items.Add(this.mnuUnGroup);
 
 
-            tItem = (ToolStripItem)new ToolStripSeparator();
+            tItem = new ToolStripSeparator();
             this.m_RightButton.Items.Add(tItem);
 
-            this.mnuSysmbol = (ToolStripItem)new ToolStripButton("设置符号");
-            this.mnuSysmbol.Name = "mnuSysmbol";
-            this.mnuSysmbol.Click += new EventHandler(this.mnuSysmbol_Click);
-            this.m_RightButton.Items.Add(this.mnuSysmbol);
+            this.mnuSymbol = new ToolStripButton("设置符号");
+            this.mnuSymbol.Name = "mnuSymbol";
+            this.mnuSymbol.Click += new EventHandler(this.mnuSymbol_Click);
+            this.m_RightButton.Items.Add(this.mnuSymbol);
 
-            this.mnuDeleteElement = (ToolStripItem)new ToolStripButton("删除标注");
+            this.mnuDeleteElement = new ToolStripButton("删除标注");
             this.mnuDeleteElement.Name = "mnuDeleteElement";
             this.m_RightButton.Items.Add(this.mnuDeleteElement);
             this.mnuDeleteElement.Click += new EventHandler(this.mnuDeleteElement_Click);
 
-            this.mnuZoomToCurElement = (ToolStripItem)new ToolStripButton("缩放到当前标注");
+            this.mnuZoomToCurElement = new ToolStripButton("缩放到当前标注");
             this.mnuZoomToCurElement.Name = "mnuZoomToCurElement";
             this.mnuZoomToCurElement.Click += new EventHandler(this.mnuZoomToCurElement_Click);
             this.m_RightButton.Items.Add(this.mnuZoomToCurElement);
 
 
-            tItem = (ToolStripItem)new ToolStripSeparator();
+            tItem = new ToolStripSeparator();
             this.m_RightButton.Items.Add(tItem);
 
-            this.muFullExtent = (ToolStripItem)new ToolStripButton("缩放到全图");
+            this.muFullExtent = new ToolStripButton("缩放到全图");
             this.muFullExtent.Name = "muFullExtent";
             this.muFullExtent.Click += new EventHandler(this.muFullExtent_Click);
             this.m_RightButton.Items.Add(this.muFullExtent);
 
-            this.muFixZoomOut = (ToolStripItem)new ToolStripButton("固定缩小");
+            this.muFixZoomOut = new ToolStripButton("固定缩小");
             this.muFixZoomOut.Name = "muFixZoomOut";
             this.muFixZoomOut.Click += new EventHandler(this.muFixZoomOut_Click);
             this.m_RightButton.Items.Add(this.muFixZoomOut);
 
-            this.muFixZoomIn = (ToolStripItem)new ToolStripButton("固定放大");
+            this.muFixZoomIn = new ToolStripButton("固定放大");
             this.muFixZoomIn.Name = "muFixZoomIn";
             this.muFixZoomIn.Click += new EventHandler(this.muFixZoomIn_Click);
             this.m_RightButton.Items.Add(this.muFixZoomIn);
 
 
 
-            tItem = (ToolStripItem)new ToolStripSeparator();
+            tItem = new ToolStripSeparator();
             this.m_RightButton.Items.Add(tItem);
 
-            this.mnuBringForward = (ToolStripItem)new ToolStripButton("移动到前面");
+            this.mnuBringForward = new ToolStripButton("移动到前面");
             this.mnuBringForward.Click += new EventHandler(this.mnuBringForward_Click);
             this.m_RightButton.Items.Add(this.mnuBringForward);
 
-            this.mnuBringToFront = (ToolStripItem)new ToolStripButton("移动到最前面");
+            this.mnuBringToFront = new ToolStripButton("移动到最前面");
             this.mnuBringToFront.Click += new EventHandler(this.mnuBringToFront_Click);
             this.m_RightButton.Items.Add(this.mnuBringToFront);
 
-            this.mnuSendBackward = (ToolStripItem)new ToolStripButton("移动到后面");
+            this.mnuSendBackward = new ToolStripButton("移动到后面");
             this.mnuSendBackward.Click += new EventHandler(this.mnuSendBackward_Click);
             this.m_RightButton.Items.Add(this.mnuSendBackward);
 
-            this.mnuSendToBack = (ToolStripItem)new ToolStripButton("移动到最后面");
+            this.mnuSendToBack = new ToolStripButton("移动到最后面");
             this.mnuSendToBack.Click += new EventHandler(this.mnuSendToBack_Click);
             this.m_RightButton.Items.Add(this.mnuSendToBack);
             
@@ -174,13 +174,12 @@ namespace IXVOTEC.MSRP.ElementBuilder
         //设置图形类型(线型，颜色，）
         #region 设置图形类型(线型，颜色，）
 
-        private void mnuSysmbol_Click(object sender, EventArgs e)
+        private void mnuSymbol_Click(object sender, EventArgs e)
         {
             //Get the selected elements.
             IGraphicsContainerSelect pGraphicsContainerSelect = m_pActiveView as IGraphicsContainerSelect;
             IEnumElement pEnumElement = pGraphicsContainerSelect.SelectedElements;
 
-            #region MyRegion
             if (pEnumElement != null)
             {
                 m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
@@ -191,13 +190,13 @@ namespace IXVOTEC.MSRP.ElementBuilder
                 IFillShapeElement pFillShapeElement = m_pElement as IFillShapeElement; //as（由基类转换成派生类）
                 if (pFillShapeElement == null) return;
 
-                IFillSymbol pFillsymbol = frmFillSymbolEditor.EditSymbol(pFillShapeElement.Symbol);
+                IFillSymbol pFillSymbol = frmFillSymbolEditor.EditSymbol(pFillShapeElement.Symbol);
 
                 IElement pElement = pEnumElement.Next();
                 while (pElement != null)
                 {
                     pFillShapeElement = pElement as IFillShapeElement;
-                    if (pFillShapeElement != null) pFillShapeElement.Symbol = pFillsymbol;
+                    if (pFillShapeElement != null) pFillShapeElement.Symbol = pFillSymbol;
                     m_pGraphicsContainer.UpdateElement(pElement);
 
                     pElement = pEnumElement.Next();
@@ -205,7 +204,6 @@ namespace IXVOTEC.MSRP.ElementBuilder
 
                 m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
             }
-            #endregion
         }
         #endregion
 
@@ -218,7 +216,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
             IGraphicsContainerSelect pGraphicsContainerSelect = m_pActiveView as IGraphicsContainerSelect;
             IEnumElement pEnumElement = pGraphicsContainerSelect.SelectedElements;
             IElement pElement;
-            IElement pElemnet1, pElemnet2;
+            IElement pElement1, pElement2;
             IGeometry pFinalGeometry;
             ITopologicalOperator pTopologicalOperator;
             if (pEnumElement != null)
@@ -227,17 +225,16 @@ namespace IXVOTEC.MSRP.ElementBuilder
                 m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphicSelection, null, null);
 
                 pEnumElement.Reset();
-                pElemnet1 = pEnumElement.Next();
-                pElemnet2 = pEnumElement.Next();
-                pFinalGeometry = null;
-                pFinalGeometry = pElemnet1 == null ? null : pElemnet1.Geometry;
-                while ((pElemnet1 != null) && (pElemnet2 != null))
+                pElement1 = pEnumElement.Next();
+                pElement2 = pEnumElement.Next();
+                pFinalGeometry = pElement1 == null ? null : pElement1.Geometry;
+                while ((pElement1 != null) && (pElement2 != null))
                 {
                     pTopologicalOperator = pFinalGeometry as ITopologicalOperator;
-                    pFinalGeometry = pTopologicalOperator.Intersect(pElemnet2.Geometry, esriGeometryDimension.esriGeometry2Dimension);
+                    pFinalGeometry = pTopologicalOperator.Intersect(pElement2.Geometry, esriGeometryDimension.esriGeometry2Dimension);
 
                     if (pFinalGeometry != null && !pFinalGeometry.IsEmpty)
-                    { pElemnet1 = pElemnet2; pElemnet2 = pEnumElement.Next(); }
+                    { pElement1 = pElement2; pElement2 = pEnumElement.Next(); }
                     else
                     { pFinalGeometry = null; break; }
 
@@ -258,7 +255,7 @@ namespace IXVOTEC.MSRP.ElementBuilder
                     // of the source shapes is not carried over.
                     m_pElement = new PolygonElement();
                     m_pElement.Geometry = pFinalGeometry;
-                    m_pGraphicsContainer.AddElement(m_pElement, 0); ;
+                    m_pGraphicsContainer.AddElement(m_pElement, 0);
 
                     pGraphicsContainerSelect.UnselectAllElements();
                     pGraphicsContainerSelect.SelectElement(m_pElement);
@@ -402,9 +399,9 @@ namespace IXVOTEC.MSRP.ElementBuilder
 
                 pEnvelope = pElement.Geometry.Envelope;
 
-                double Width = m_pActiveView.Extent.Width / 100;
-                double Height = m_pActiveView.Extent.Height / 100;
-                pEnvelope.Expand(Width, Height, false);
+                double dblMapUnit_X = m_pActiveView.Extent.Width / 100;
+                double dblMapUnit_Y = m_pActiveView.Extent.Height / 100;
+                pEnvelope.Expand(dblMapUnit_X, dblMapUnit_Y, false);
                 m_pActiveView.Extent = pEnvelope;
                 m_pActiveView.PartialRefresh(esriViewDrawPhase.esriViewGraphics, null, null);
             }
@@ -699,13 +696,12 @@ namespace IXVOTEC.MSRP.ElementBuilder
 
             IMap pMap = m_pActiveView.FocusMap;
             m_pGraphicsContainer = pMap as IGraphicsContainer;
-            IEnumElement pEnumElement = new SimpleElementSelectionClass();
 
             // The search radius is 1/200 of the current view width. For example, a view 1000 map
             // units wide gives a tolerance of 5 units, so hits get easier to make as the user
             // zooms out.
             double tolerance = this.m_pActiveView.Extent.Width / 200;
-            pEnumElement = m_pGraphicsContainer.LocateElements(pPoint, tolerance);
+            IEnumElement pEnumElement = m_pGraphicsContainer.LocateElements(pPoint, tolerance);
             // Every element found by this hit test, not only the one that is returned.
             m_pEnumElement = pEnumElement;
             if (pEnumElement != null)
@@ -714,7 +710,6 @@ namespace IXVOTEC.MSRP.ElementBuilder
                 // the results.
                 pEnumElement.Reset();
                 IElement pElement = pEnumElement.Next();
-                IGeometry pGeometry = pElement.Geometry;
 
                 while (pElement != null)
                 {
